@@ -1,0 +1,17 @@
+using Gasse20.Calc.Export;
+using DotSpatial.Data;
+using Gasse20.Calc;
+using DatenBeispieleAnzeigen.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DatenBeispieleAnzeigen.Pages
+{
+    public partial class PageGassennetzeGenerieren : Page
+    {
+        public PageGassennetzeGenerieren()
+        {
+            InitializeComponent();
+        }
+    }
+}

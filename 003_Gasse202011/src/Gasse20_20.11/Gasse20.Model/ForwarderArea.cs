@@ -1,0 +1,9 @@
+using System;
+
+namespace Gasse20.Model
+{
+    [Serializable]
+    public class ForwarderArea : Area
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Gasse20.Model
+{
+    [System.Serializable]
+    public class ForwarderWay : Way
+    {
+
+    }
+}
