@@ -458,7 +458,7 @@ namespace Gasse20.Preprocessing
                     bool isInsideObstacleArea = false;
                     for (int j = 0; j < obstaclePolys.Length; j++)
                     {
-                        if (Polygon2D.IsPointInPolygon(wayMiddle, obstaclePolys[j]))
+                        if (obstaclePolys[j].EnclosesPoint(wayMiddle))
                         {
                             isInsideObstacleArea = true;
                             break;
@@ -617,7 +617,7 @@ namespace Gasse20.Preprocessing
                         bool isInsideObstacleArea = false;
                         for (int k = 0; k < obstaclePolys.Length; k++)
                         {
-                            if (Polygon2D.IsPointInPolygon(wayMiddle, obstaclePolys[k]))
+                            if (obstaclePolys[k].EnclosesPoint(wayMiddle))
                             {
                                 isInsideObstacleArea = true;
                                 break;
@@ -800,7 +800,7 @@ namespace Gasse20.Preprocessing
                         bool isInsideObstacleArea = false;
                         for (int k = 0; k < obstaclePolys.Length; k++)
                         {
-                            if (Polygon2D.IsPointInPolygon(wayMiddle, obstaclePolys[k]))
+                            if (obstaclePolys[k].EnclosesPoint(wayMiddle))
                             {
                                 isInsideObstacleArea = true;
                                 break;
@@ -1842,7 +1842,7 @@ namespace Gasse20.Preprocessing
                         points1[j] = new MathNet.Spatial.Euclidean.Point2D(obstacleArea[i].Points[j].X, obstacleArea[i].Points[j].Y);
                     }
                     var p1 = new MathNet.Spatial.Euclidean.Polygon2D(points1);
-                    if (MathNet.Spatial.Euclidean.Polygon2D.IsPointInPolygon(p, p1))
+                    if (p1.EnclosesPoint(p))
                     {
                         temporaryContourPoint.Type = Kind.Hinterniss;
                         temporaryContourPoint.Transport_Distance = null;
@@ -2055,7 +2055,7 @@ namespace Gasse20.Preprocessing
                     MathNet.Spatial.Euclidean.Point2D[] rueckewegPoints = convertToSpatialPointArray(rueckewegeEntries.Points);
 
                     //check if first point of forestroute is insode the contour. If so set isForestRouthStarted
-                    if (Polygon2D.IsPointInPolygon(rueckewegPoints[0], contour))
+                    if (contour.EnclosesPoint(rueckewegPoints[0]))
                     {
                         isForestRouthStarted = true;
                         tempForestRoadPoints.Add(rueckewegeEntries.Points[0]);
@@ -2063,7 +2063,7 @@ namespace Gasse20.Preprocessing
 
                     for (int rueckewegPointId = 1; rueckewegPointId < rueckewegeEntries.Points.Length; rueckewegPointId++)
                     {
-                        if (Polygon2D.IsPointInPolygon(rueckewegPoints[rueckewegPointId], contour))
+                        if (contour.EnclosesPoint(rueckewegPoints[rueckewegPointId]))
                         {
                             if (isForestRouthStarted)
                             {
@@ -2219,7 +2219,7 @@ namespace Gasse20.Preprocessing
                     MathNet.Spatial.Euclidean.Point2D[] abfuhrwegPoints = convertToSpatialPointArray(abfuhrwegeEntries.Points);
 
                     //check if first point of forestroute is insode the contour. If so set isForestRouthStarted
-                    if (Polygon2D.IsPointInPolygon(abfuhrwegPoints[0], contour))
+                    if (contour.EnclosesPoint(abfuhrwegPoints[0]))
                     {
                         isForestRouthStarted = true;
                         tempForwarderWayPoints.Add(abfuhrwegeEntries.Points[0]);
@@ -2227,7 +2227,7 @@ namespace Gasse20.Preprocessing
 
                     for (int abfuhrwegPointId = 1; abfuhrwegPointId < abfuhrwegeEntries.Points.Length; abfuhrwegPointId++)
                     {
-                        if (Polygon2D.IsPointInPolygon(abfuhrwegPoints[abfuhrwegPointId], contour))
+                        if (contour.EnclosesPoint(abfuhrwegPoints[abfuhrwegPointId]))
                         {
                             if (isForestRouthStarted)
                             {

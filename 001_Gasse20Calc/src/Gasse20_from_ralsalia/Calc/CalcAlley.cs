@@ -316,7 +316,7 @@ namespace Gasse20.Calc
                                 //-- 9. falls 8. fehlschlägt, wird die aktuelle Verschiebung beendet
 
                                 Point2D local_start_alley = new Point2D(tmp.X, tmp.Y);
-                                Vector2D local_end_alley = new Vector2D(Double.MaxValue / 2, Angle.FromDegrees(currentAngle));
+                                Vector2D local_end_alley = Vector2D.FromPolar(1, Angle.FromDegrees(currentAngle));
 
                                 //Line to calculate cutpoits between alley and area
                                 Line2D camp_line = new Line2D(local_start_alley, local_start_alley + local_end_alley);
@@ -517,6 +517,14 @@ namespace Gasse20.Calc
             }
         }
 
+        //-- liegt der Schnittpunkt der Alleygeraden innerhalb der Strecke (auch bei senkrechten Strecken, mit Rundungstoleranz)?
+        static bool isOnSegment(Point2D point, Line2D segment)
+        {
+            const double tolerance = 0.000001;
+            return point.X >= Math.Min(segment.StartPoint.X, segment.EndPoint.X) - tolerance && point.X <= Math.Max(segment.StartPoint.X, segment.EndPoint.X) + tolerance
+                && point.Y >= Math.Min(segment.StartPoint.Y, segment.EndPoint.Y) - tolerance && point.Y <= Math.Max(segment.StartPoint.Y, segment.EndPoint.Y) + tolerance;
+        }
+
         //-- Berechnung der Schnittpunkte des Alleystrahls mit der Bestandsgrenze
         List<OwnPoint2D> intersection_check_Contour(OwnLine2D[] contour_Lines, Line2D alley)
         {
@@ -524,7 +532,7 @@ namespace Gasse20.Calc
             for (int i = 0; i < contour_Lines.Length; i++)
             {
                 Point2D? point2D = alley.IntersectWith(contour_Lines[i].Line);
-                if (point2D != null && point2D.Value.X >= Math.Min(contour_Lines[i].Line.StartPoint.X, contour_Lines[i].Line.EndPoint.X) && point2D.Value.X <= Math.Max(contour_Lines[i].Line.StartPoint.X, contour_Lines[i].Line.EndPoint.X))
+                if (point2D != null && isOnSegment(point2D.Value, contour_Lines[i].Line))
                 {
                     //namen cut_point
                     bool haveToAddIt = true;
@@ -612,7 +620,7 @@ namespace Gasse20.Calc
             for (int i = 0; i < roadLines.Length; i++)
             {
                 Point2D? point2D = alley.IntersectWith(roadLines[i].Line);
-                if (point2D != null && point2D.Value.X >= Math.Min(roadLines[i].Line.StartPoint.X, roadLines[i].Line.EndPoint.X) && point2D.Value.X <= Math.Max(roadLines[i].Line.StartPoint.X, roadLines[i].Line.EndPoint.X))
+                if (point2D != null && isOnSegment(point2D.Value, roadLines[i].Line))
                 {
                     //namen cut_point
                     bool haveToAddIt = true;
@@ -660,7 +668,7 @@ namespace Gasse20.Calc
             for (int i = 0; i < wayLines.Length; i++)
             {
                 Point2D? point2D = alley.IntersectWith(wayLines[i].Line);
-                if (point2D != null && point2D.Value.X >= Math.Min(wayLines[i].Line.StartPoint.X, wayLines[i].Line.EndPoint.X) && point2D.Value.X <= Math.Max(wayLines[i].Line.StartPoint.X, wayLines[i].Line.EndPoint.X))
+                if (point2D != null && isOnSegment(point2D.Value, wayLines[i].Line))
                 {
                     //namen cut_point
                     bool haveToAddIt = true;
@@ -733,7 +741,7 @@ namespace Gasse20.Calc
             for (int i = 0; i < obstacleLines.Length; i++)
             {
                 Point2D? point2D = alley.IntersectWith(obstacleLines[i].Line);
-                if (point2D != null && point2D.Value.X >= Math.Min(obstacleLines[i].Line.StartPoint.X, obstacleLines[i].Line.EndPoint.X) && point2D.Value.X <= Math.Max(obstacleLines[i].Line.StartPoint.X, obstacleLines[i].Line.EndPoint.X))
+                if (point2D != null && isOnSegment(point2D.Value, obstacleLines[i].Line))
                 {
                     //namen cut_point
                     bool haveToAddIt = true;
@@ -1069,7 +1077,7 @@ namespace Gasse20.Calc
 
             foreach (Polygon2D hindernis in obstacle_polygons_Spatial)
             {
-                if (Polygon2D.IsPointInPolygon(middlePointRounded, hindernis))
+                if (hindernis.EnclosesPoint(middlePointRounded))
                 {
                     overObjects = true;
                     break;
@@ -1106,7 +1114,7 @@ namespace Gasse20.Calc
             }
 
             //Abstand zum Kontur
-            bool overArea = Polygon2D.IsPointInPolygon(middlePointRounded, Contour_Poly);
+            bool overArea = Contour_Poly.EnclosesPoint(middlePointRounded);
 
 
             if (overObjects == false & overArea == true & distanceOfTestPoint > 0)
@@ -1390,7 +1398,7 @@ namespace Gasse20.Calc
         {
             if (approx_value(a.Angle, b.Angle, 0.1))
             {
-                Vector2D senkVect = new Vector2D(scaleForPolyCalc, Angle.FromDegrees(b.Angle + 90));
+                Vector2D senkVect = Vector2D.FromPolar(scaleForPolyCalc, Angle.FromDegrees(b.Angle + 90));
                 Line2D senkedLine = new Line2D(b.Points[0].Point + senkVect, b.Points[0].Point - senkVect);
                 Point2D temp = (Point2D)a.Line.IntersectWith(senkedLine);
 
@@ -2414,8 +2422,9 @@ namespace Gasse20.Calc
             return erg;
         }
 
-        public double calc_area_size_of_polygon2(Polygon2D polygon)
+        public double calc_area_size_of_polygon2(Polygon2D polygon2D)
         {
+            List<Point2D> polygon = polygon2D.Vertices.ToList();
             //-- zur Sicherheit die Konturschwerpunktbestimmung erneut druchführen
             Point konturschwerpunkt = new Point
             {

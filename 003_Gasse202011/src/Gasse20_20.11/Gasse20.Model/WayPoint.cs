@@ -3,7 +3,11 @@ using System;
 namespace Gasse20.Model
 {
     [Serializable]
-    public enum Kind {IsJustBoundary, IsForestRoad, IsForwarderWay, IsHarvesterWay, IsObstacle, IsObstacleHole, IsConnectingPointWithForestRoad, IsConnectingPointWithoutForestRoad };
+    public enum Kind {IsJustBoundary, IsForestRoad, IsForwarderWay, IsHarvesterWay, IsObstacle, IsObstacleHole, IsConnectingPointWithForestRoad, IsConnectingPointWithoutForestRoad,
+        Unknown, Line, CrossingObject, Path, neighborAlleyToFindNeighborPoints, neighborAlleyToFindNeighborPointsClose, offline, cardinalpoint, BufferStat, wall, slope_obstacle,
+        Rueckweg = IsForestRoad, ForestRoad = IsForestRoad, Abfuhrweg = IsForwarderWay, ForwarderWay = IsForwarderWay,
+        Hinterniss = IsObstacle, Obstacle = IsObstacle, ObstacleArea = IsObstacle, absolute_obstacle = IsObstacle, ObstacleAreaHole = IsObstacleHole, Landfill = IsObstacleHole,
+        Contour = IsJustBoundary, Area = IsJustBoundary, _notSet = IsJustBoundary, Alley = IsHarvesterWay };
 
     [Serializable]
     public class WayPoint : Point
@@ -33,6 +37,10 @@ namespace Gasse20.Model
             this.Y = oldPoint.Y;
             this.Transport_Distance = oldPoint.Transport_Distance;
             this.Type = oldPoint.Type;
+        }
+
+        public WayPoint(double _X, double _Y, Kind kind) : this(_X, _Y, kind, null)
+        {
         }
 
         public WayPoint(double _X, double _Y, Kind kind, double? transportdistance)

@@ -318,7 +318,7 @@ namespace Gasse20.Preprocessing
                 {
                     foreach (var wayPoints in item.Points)
                     {
-                        if (Polygon2D.IsPointInPolygon(new Point2D(wayPoints.X, wayPoints.Y), inputArea))
+                        if (inputArea.EnclosesPoint(new Point2D(wayPoints.X, wayPoints.Y)))
                         {
                             //mindestens eine der ForwarderWays liegt in der Fläche
                             return true;
@@ -405,7 +405,7 @@ namespace Gasse20.Preprocessing
                     {
                         //Schaut ob ein Transport & Verbindung zum Abfuhrweg vorhanden ist
                         if (input.ConnPoints[i][j].Transport_Distance != null
-                            && input.ConnPoints[i][j].ConnectedTo == ConnectionPoint.IsConnectedTo.forwarderway)
+                            && input.ConnPoints[i][j].ConnectedTo == ConnectionPoint.IsConnectedTo.IsForwarderWay)
                         {
                             return true;
                         }
@@ -421,7 +421,7 @@ namespace Gasse20.Preprocessing
                     for (int j = 0; j < input.ConnPoints[i].Length; j++)
                     {
                         if (input.ConnPoints[i][j].Transport_Distance != null
-                            && input.ConnPoints[i][j].ConnectedTo == ConnectionPoint.IsConnectedTo.forestroad)
+                            && input.ConnPoints[i][j].ConnectedTo == ConnectionPoint.IsConnectedTo.IsForestRoad)
                         {
                             return true;
                         }
@@ -615,7 +615,7 @@ namespace Gasse20.Preprocessing
 
                                 double x_mid = (intersections_sorted[i].coord_intersection.X + intersections_sorted[(i + 1) % intersections_sorted.Count].coord_intersection.X) / 2;
                                 double y_mid = (intersections_sorted[i].coord_intersection.Y + intersections_sorted[(i + 1) % intersections_sorted.Count].coord_intersection.Y) / 2;
-                                if (!Polygon2D.IsPointInPolygon(new Point2D(x_mid, y_mid), obstacle_polygon))
+                                if (!obstacle_polygon.EnclosesPoint(new Point2D(x_mid, y_mid)))
                                 {
                                     //der Mittelpunkt zwischen den beiden Punkten liegt nicht im Hindernis
                                     List<Point2D> help_points = new List<Point2D>();
@@ -632,7 +632,7 @@ namespace Gasse20.Preprocessing
 
                                     x_mid = (obstacle_points[intersections_sorted[(i + 1) % intersections_sorted.Count].index_obstacle_neighborpoints[0]].X);
                                     y_mid = (obstacle_points[intersections_sorted[(i + 1) % intersections_sorted.Count].index_obstacle_neighborpoints[0]].Y);
-                                    if (Polygon2D.IsPointInPolygon(new Point2D(x_mid, y_mid), contour_polygon))
+                                    if (contour_polygon.EnclosesPoint(new Point2D(x_mid, y_mid)))
                                     {
                                         startIndex = intersections_sorted[(i + 1) % intersections_sorted.Count].index_obstacle_neighborpoints[0];
                                     }
@@ -645,7 +645,7 @@ namespace Gasse20.Preprocessing
 
                                     x_mid = obstacle_points[intersections_sorted[i].index_obstacle_neighborpoints[0]].X;
                                     y_mid = obstacle_points[intersections_sorted[i].index_obstacle_neighborpoints[0]].Y;
-                                    if (Polygon2D.IsPointInPolygon(new Point2D(x_mid, y_mid), contour_polygon))
+                                    if (contour_polygon.EnclosesPoint(new Point2D(x_mid, y_mid)))
                                     {
                                         endIndex = intersections_sorted[i].index_obstacle_neighborpoints[0];
                                     }
@@ -696,7 +696,7 @@ namespace Gasse20.Preprocessing
                                 double x_mid, y_mid;
                                 x_mid = obstacle_points[intersections_sorted[(i + 1) % intersections_sorted.Count].index_obstacle_neighborpoints[0]].X;
                                 y_mid = obstacle_points[intersections_sorted[(i + 1) % intersections_sorted.Count].index_obstacle_neighborpoints[0]].Y;
-                                if (Polygon2D.IsPointInPolygon(new Point2D(x_mid, y_mid), contour_polygon))//damit die gleiche Drehrichtung fest gesetzt wird
+                                if (contour_polygon.EnclosesPoint(new Point2D(x_mid, y_mid)))//damit die gleiche Drehrichtung fest gesetzt wird
                                 {
                                     startIndex = intersections_sorted[(i + 1) % intersections_sorted.Count].index_obstacle_neighborpoints[0];
                                 }
@@ -709,7 +709,7 @@ namespace Gasse20.Preprocessing
 
                                 x_mid = obstacle_points[intersections_sorted[i].index_obstacle_neighborpoints[0]].X;
                                 y_mid = obstacle_points[intersections_sorted[i].index_obstacle_neighborpoints[0]].Y;
-                                if (Polygon2D.IsPointInPolygon(new Point2D(x_mid, y_mid), contour_polygon))
+                                if (contour_polygon.EnclosesPoint(new Point2D(x_mid, y_mid)))
                                 {
                                     endIndex = intersections_sorted[i].index_obstacle_neighborpoints[0];
                                 }
@@ -769,7 +769,7 @@ namespace Gasse20.Preprocessing
                     {
                         foreach (var connItem in connPointArray)
                         {
-                            if (Polygon2D.IsPointInPolygon(new Point2D(connItem.X, connItem.Y), obstacle_polygon))
+                            if (obstacle_polygon.EnclosesPoint(new Point2D(connItem.X, connItem.Y)))
                             {
                                 connPoints.Add(connItem);
                             }
@@ -947,17 +947,17 @@ namespace Gasse20.Preprocessing
 
             public double calc_area_size_of_polygon2(Polygon2D _polygon)
             {
-                Polygon2D polygon;
+                List<Point2D> polygon;
                 /// am Ende des Polygon muss der gleiche punkt wie am anfang sein, ansonsten falscher Flächeninhalt
-                if (_polygon[0].DistanceTo(_polygon[_polygon.Count - 1]) > 0.0001)
+                if (_polygon.Vertices.First().DistanceTo(_polygon.Vertices.Last()) > 0.0001)
                 {
-                    List<Point2D> help_helper_points = new List<Point2D>(_polygon.ToArray());
+                    List<Point2D> help_helper_points = new List<Point2D>(_polygon.Vertices);
                     help_helper_points.Add(help_helper_points[0]);
-                    polygon = new Polygon2D(help_helper_points);
+                    polygon = help_helper_points;
                 }
                 else
                 {
-                    polygon = _polygon;
+                    polygon = _polygon.Vertices.ToList();
                 }
 
                 /// Flächenmittelpunkt herausspüren, also die mittlere Stelle des Polygon
