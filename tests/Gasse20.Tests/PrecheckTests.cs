@@ -1,6 +1,8 @@
+using System.Linq;
 using Gasse20.Model;
 using Gasse20.Preprocessing;
 using Xunit;
+using static Gasse20.Tests.Stand;
 
 namespace Gasse20.Tests
 {
@@ -29,6 +31,53 @@ namespace Gasse20.Tests
             CheckFaultyCalcData roadCheck = new CheckFaultyCalcData(roadPoint);
             Assert.False(roadCheck.isCalcDataCorrect());
             Assert.Contains("Punktes mit dem Index (1) des Rückeweges mit dem Index (0)", roadCheck.getDetails());
+        }
+
+        [Fact]
+        public void PrecheckPassesTheExampleStand()
+        {
+            Precheck precheck = new Precheck(Prepare(Example(), out _));
+
+            Assert.True(precheck.Alright);
+            Assert.Equal("", precheck.Details);
+        }
+
+        [Fact]
+        public void PrecheckFailsAStandThatNoRoadOrWayReaches()
+        {
+            CalcData stand = Example();
+            stand.ForestRoads = new ForestRoad[0];
+            stand.ForwarderWays[0].Points = new[] { P(900, 900, Kind.IsForwarderWay), P(1400, 900, Kind.IsForwarderWay) };
+            stand.ConnPoints[0][0].Transport_Distance = null;
+
+            Precheck precheck = new Precheck(Prepare(stand, out _));
+
+            Assert.False(precheck.Alright);
+            Assert.False(precheck.areaConnection.alright);
+            Assert.Contains("Es liegen keine Rückewege vor", precheck.Details);
+        }
+
+        [Fact]
+        public void PrecheckFailsAStandThatAnObstacleCutsInTwoUnlessARoadCrossesItThroughAConnectionPoint()
+        {
+            CalcData stand = Example();
+            stand.ObstacleArea[0].Points = new[] { P(1200, 950, Kind.IsObstacle), P(1230, 950, Kind.IsObstacle), P(1230, 1250, Kind.IsObstacle), P(1200, 1250, Kind.IsObstacle), P(1200, 950, Kind.IsObstacle) };
+            CalcData crossed = stand.Clone();
+
+            Precheck precheck = new Precheck(Prepare(stand, out _));
+
+            Assert.False(precheck.Alright);
+            Assert.True(precheck.separationByObstacle.ObstacleCutThroughArea);
+            Assert.Contains("Das Hindernis mit dem Index (0) besitzt keinen Kardinalpunkt", precheck.Details);
+
+            crossed.ForestRoads = crossed.ForestRoads.Append(new ForestRoad { Points = new[] {
+                P(1120, 1140, Kind.IsForestRoad), P(1150, 1145, Kind.IsForestRoad), P(1180, 1150, Kind.IsForestRoad), P(1215, 1150, Kind.IsForestRoad),
+                P(1250, 1150, Kind.IsForestRoad), P(1270, 1140, Kind.IsForestRoad), P(1280, 1120, Kind.IsForestRoad) } }).ToArray();
+            crossed.ConnPoints[0] = crossed.ConnPoints[0].Append(new ConnectionPoint { X = 1215, Y = 1150 }).ToArray();
+
+            Precheck crossedPrecheck = new Precheck(Prepare(crossed, out _));
+
+            Assert.True(crossedPrecheck.Alright, crossedPrecheck.Details);
         }
     }
 }

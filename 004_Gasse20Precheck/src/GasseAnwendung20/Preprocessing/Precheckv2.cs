@@ -282,9 +282,11 @@ namespace Gasse20.Preprocessing
             {
                 forwarderWayDirectlyConnected = AreaConnection_1(input);
                 ForestRoadConnected = AreaConnection_2(input);
+                KardinalPointAvailableConnectedToForwarderWay = AreaConnection_3(input);
+                KardinalPointAvailableConnectedToForestRoad = AreaConnection_4(input);
 
-
-                if (forwarderWayDirectlyConnected.Value || ForestRoadConnected.Value)
+                if (forwarderWayDirectlyConnected.Value || ForestRoadConnected.Value
+                    || KardinalPointAvailableConnectedToForwarderWay.Value || KardinalPointAvailableConnectedToForestRoad.Value)
                 {
                     this.alright = true;
                 }
@@ -449,7 +451,11 @@ namespace Gasse20.Preprocessing
 
             public SeparationByObstacle(CalcData input)
             {
-                Alright = true;
+                obstacleSeperators = SeparationByObstacle_1(input);
+                ObstacleCutThroughArea = obstacleSeperators.Length != 0;
+                CardinalPointOnObstacle = SeparationByObstacle_2(input);
+                PathTroughObstacle = SeparationByObstacle_3(input);
+                Alright = CardinalPointOnObstacle.Value && PathTroughObstacle.Value;
             }
             public String GetDetails()
             {
@@ -581,7 +587,7 @@ namespace Gasse20.Preprocessing
 
                             intersection_help.Add(intersections[i]);
 
-                            for (int j = (i + 1) % intersections.Count; j != i; j++)
+                            for (int j = (i + 1) % intersections.Count; j != i; j = (j + 1) % intersections.Count)
                             {
                                 if (intersections[j].index_contour_neighborpoints[0] == intersections[i].index_contour_neighborpoints[0])
                                 {
@@ -850,8 +856,8 @@ namespace Gasse20.Preprocessing
                                         for (int k = 0; k < points_of_obstacle.Length - 1; k++)
                                         {
                                             Point inter_point = intersection_between2lines(
-                                                forwWay.Points[i], forwWay.Points[i + 1],
-                                                points_of_obstacle[j], points_of_obstacle[j + 1]);
+                                                forwWay.Points[j], forwWay.Points[j + 1],
+                                                points_of_obstacle[k], points_of_obstacle[k + 1]);
 
                                             if (inter_point != null)
                                             {
@@ -895,8 +901,8 @@ namespace Gasse20.Preprocessing
                                         for (int k = 0; k < points_of_obstacle.Length - 1; k++)
                                         {
                                             Point inter_point = intersection_between2lines(
-                                                forestRoad.Points[i], forestRoad.Points[i + 1],
-                                                points_of_obstacle[j], points_of_obstacle[j + 1]);
+                                                forestRoad.Points[j], forestRoad.Points[j + 1],
+                                                points_of_obstacle[k], points_of_obstacle[k + 1]);
 
                                             if (inter_point != null)
                                             {
@@ -1043,7 +1049,8 @@ namespace Gasse20.Preprocessing
                     //(b1.Y - b2.Y) / (b1.X - b2.X)* (x - b1.X) + b1.Y   ~ (y - b1.Y)* (b1.X - b2.X) / (b1.Y - b2.Y) + b1.X
                     double y = (b1.Y - b2.Y) / (b1.X - b2.X) * (a1.X - b1.X) + b1.Y;
 
-                    if (y <= Math.Max(a1.Y, a2.Y) && y <= Math.Max(b1.Y, b2.Y) && y >= Math.Min(a1.Y, a2.Y) && y >= Math.Min(b1.Y, b2.Y))
+                    if (y <= Math.Max(a1.Y, a2.Y) && y <= Math.Max(b1.Y, b2.Y) && y >= Math.Min(a1.Y, a2.Y) && y >= Math.Min(b1.Y, b2.Y)
+                        && a1.X >= Math.Min(b1.X, b2.X) && a1.X <= Math.Max(b1.X, b2.X))
                     {
                         double x = a1.X;
 
@@ -1059,7 +1066,8 @@ namespace Gasse20.Preprocessing
 
                     double y = (a1.Y - a2.Y) / (a1.X - a2.X) * (b1.X - a1.X) + a1.Y;
 
-                    if (y <= Math.Max(a1.Y, a2.Y) && y <= Math.Max(b1.Y, b2.Y) && y >= Math.Min(a1.Y, a2.Y) && y >= Math.Min(b1.Y, b2.Y))
+                    if (y <= Math.Max(a1.Y, a2.Y) && y <= Math.Max(b1.Y, b2.Y) && y >= Math.Min(a1.Y, a2.Y) && y >= Math.Min(b1.Y, b2.Y)
+                        && b1.X >= Math.Min(a1.X, a2.X) && b1.X <= Math.Max(a1.X, a2.X))
                     {
                         double x = b1.X;
 
