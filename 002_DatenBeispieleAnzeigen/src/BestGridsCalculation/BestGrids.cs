@@ -1,6 +1,4 @@
-using Gasse20.Calc.Windrichtung;
 using Gasse20.Model;
-using Gasse20.Precheck;
 
 namespace DatenBeispieleAnzeigen
 {

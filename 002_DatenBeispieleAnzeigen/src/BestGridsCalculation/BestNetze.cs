@@ -1,7 +1,5 @@
 using DatenBeispieleAnzeigen;
-using Gasse20.Calc.Windrichtung;
 using Gasse20.Model;
-using Gasse20.Precheck;
 using System;
 
 namespace DatenBeispieleAnzeigen

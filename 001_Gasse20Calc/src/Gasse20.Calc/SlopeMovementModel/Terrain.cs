@@ -571,7 +571,7 @@ namespace Gasse20.Calc
 					float Gx = (c - a) + 2 * (f - d) + (k - g);
 					float Gy = (k - c) + 2 * (h - b) + (g - a);
 
-					double result = Math.Atan(Math.Sqrt(Math.Pow(Gx, 2) + Math.Pow(Gy, 2)));
+					double result = Math.Atan(Math.Sqrt(Math.Pow(Gx / 8, 2) + Math.Pow(Gy / 8, 2)));
 					slopes[i, j] = (float)(result * (180.0 / Math.PI));
 
 					dtm.MinSlope = Math.Min(slopes[i, j], dtm.MinSlope);

@@ -245,7 +245,7 @@ namespace Gasse20.Calc
             long sumPermissibleAngle = 0;
             foreach (Gasse20.Model.Range range in permissible_angle)
             {
-                sumPermissibleAngle = sumPermissibleAngle + 1 + (long)((range.max - range.min) / input.SettingParameter.angle_Increment);
+                sumPermissibleAngle = sumPermissibleAngle + 1 + (long)((range.max - range.min + 360) % 360 / input.SettingParameter.angle_Increment);
             }
 
             long maxGridTmp = (long)Math.Ceiling(input.SettingParameter.optimal_alley_distance / input.SettingParameter.shift_Increment);
@@ -273,7 +273,7 @@ namespace Gasse20.Calc
 
             for (int i = 0; i < permissible_angle.Length; i++)
             {
-                int count = 1 + (int)(Math.Abs((permissible_angle[i].max - permissible_angle[i].min) / input.SettingParameter.angle_Increment));
+                int count = 1 + (int)((permissible_angle[i].max - permissible_angle[i].min + 360) % 360 / input.SettingParameter.angle_Increment);
                 for (int currentAngleIndex = 0; currentAngleIndex < count; currentAngleIndex++)
                 {
                     double currentAngle = (input.SettingParameter.angle_Increment * currentAngleIndex) + permissible_angle[i].min;

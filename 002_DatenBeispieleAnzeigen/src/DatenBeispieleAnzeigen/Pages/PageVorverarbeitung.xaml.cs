@@ -1,4 +1,3 @@
-using Gasse20.Calc.Export;
 using DotSpatial.Data;
 using Gasse20.Calc;
 using DatenBeispieleAnzeigen.ViewModels;

@@ -1,5 +1,4 @@
 using System;
-using Gasse20.Precheck;
 using Gasse20.Model;
 using Gasse20.Calc;
 using Newtonsoft.Json;
