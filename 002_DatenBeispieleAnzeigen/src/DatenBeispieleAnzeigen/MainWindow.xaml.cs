@@ -61,6 +61,10 @@ namespace DatenBeispieleAnzeigen
             zoomOut = new ScaleForDisplaying(input, canvas.Width, canvas.Height, frameWidthCanvas);
 
             GridVoreinstellungen.Visibility = Visibility.Hidden;
+            if (input.SettingParameter != null)
+            {
+                setSettingParameter(input.SettingParameter);
+            }
 
             var paletteHelper = new PaletteHelper();
             paletteHelper.SetLightDark(true);
@@ -524,6 +528,31 @@ namespace DatenBeispieleAnzeigen
         }
 
 
+        private void setSettingParameter(Restriction settings)
+        {
+            textBoxMinAbstand.Text = settings.alley_Distance.min.ToString();
+            textBoxMaxAbstand.Text = settings.alley_Distance.max.ToString();
+            textBoxMaxGassenlaenge.Text = settings.max_Alley_Lenght.ToString();
+            textBoxInkrementWinkel.Text = settings.angle_Increment.ToString();
+            textBoxInkrementVerschiebung.Text = settings.shift_Increment.ToString();
+
+            checkBox_Windrichtung_beruecksichtigen.IsChecked = settings.account_Wind;
+            textBoxHauptwindrichtung.Text = settings.windDirection.ToString();
+
+            textBoxAbweichungsToleranz.Text = settings.deviation_Tolerance.ToString();
+
+            textBoxOptAbstand.Text = settings.optimal_alley_distance.ToString();
+            textBoxHarvesterKapazitaet.Text = settings.harvester_transport_capacity.ToString();
+            textBoxHarvesterGreifreichweite.Text = settings.harvester_grab_reach.ToString();
+            textBoxBreiteAbfuhrWeg.Text = settings.forwarderWayWidth.ToString();
+            textBoxBreiteRueckeWeg.Text = settings.forestRoadWidth.ToString();
+            textBoxBreiteGasse.Text = settings.alleyWidth.ToString();
+
+            textBoxKostenErschließung.Text = settings.costsLessDevelopArea.ToString();
+            textBoxKostenVerlustflaeche.Text = settings.costsHigherLostOfProdArea.ToString();
+            textBoxKostenRueckeEntfernung.Text = settings.costsHigherMeanTransportDistance.ToString();
+        }
+
         private Restriction getSettingParameter()
         {
             return new Restriction()
@@ -675,6 +704,18 @@ namespace DatenBeispieleAnzeigen
 
         private void phase3_Gassennetze_generieren()
         {
+            Windows.WindowGassengenerierung generierung = new Windows.WindowGassengenerierung(inputJustContour, inputWithSourroundings);
+            generierung.Closing += (sender, e) =>
+            {
+                if (generierung.ResultData != null && generierung.ResultData.getAlleyGrids.Length != 0)
+                {
+                    new WindowGassennetzeAnzeigen(generierung.ResultData, inputJustContour, inputWithSourroundings).Show();
+                }
+            };
+            generierung.Show();
+
+            button_Daten_aufbereiten.Content = "Beenden";
+            phase = 4;
         }
 
         private void phase4_Beenden()
@@ -722,7 +763,7 @@ namespace DatenBeispieleAnzeigen
         private void drawingObstacleTrenner(MathNet.Spatial.Euclidean.Polygon2D[] polys)
         {
             int i = 1;
-            Point2D[] points = polys[i].ToArray();
+            Point2D[] points = polys[i].Vertices.ToArray();
             for (int j = 0; j < points.Length - 1; j++)
             {
 

@@ -1,4 +1,3 @@
-using DotSpatial.Data;
 using Gasse20.Calc;
 using DatenBeispieleAnzeigen.ViewModels;
 using System.Windows;
