@@ -168,7 +168,8 @@ namespace ClipperLib
         {
             Paths64 result = new Paths64();
             offset.Execute(delta, result);
-            solution = result.Select(Clipper.FromPath64).ToList();
+            // as in Clipper 6, outer polygons come out with positive orientation whatever the input's orientation
+            solution = Clipper2Lib.Clipper.Union(result, FillRule.NonZero).Select(Clipper.FromPath64).ToList();
         }
 
         public void Clear()
