@@ -168,12 +168,12 @@ namespace DatenBeispieleAnzeigen.Windows
 
             //PREPROCESSING
             //Step 2a
-            InputWithSurroundings = PreprocessingCalcDataStep1(_rawCalcData);
+            CalcData inputWithSurroundings = PreprocessingCalcDataStep1(_rawCalcData);
             //Step 2b
-            InputJustContour = PreprocessingCalcDataStep2(InputWithSurroundings);
-            InputJustContour.DirObstacleArea = AllSlopeObstaclesPerDirection;
+            CalcData inputJustContour = PreprocessingCalcDataStep2(inputWithSurroundings);
+            inputJustContour.DirObstacleArea = AllSlopeObstaclesPerDirection;
             //PRECHECK
-            Precheck checkData = new Precheck(InputJustContour);
+            Precheck checkData = new Precheck(inputJustContour);
             if (!checkData.Alright)
             {
                 MessageBox.Show(checkData.Details, "Precheck hat Auffälligkeit festgesstellt", MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -182,7 +182,7 @@ namespace DatenBeispieleAnzeigen.Windows
             }
 
             Thread.Sleep(1);
-            e.Result = new Tuple<CalcData, CalcData>(InputJustContour, InputWithSurroundings);
+            e.Result = new Tuple<CalcData, CalcData>(inputJustContour, inputWithSurroundings);
         }
 
         void bgw_ProgressChanged(object sender, ProgressChangedEventArgs e)
