@@ -121,11 +121,14 @@ namespace Gasse20.Tests
             CalcData justContour = Prepare(Example(), out _);
             string json = "{\"Angle\": 30, \"Obstacles\": [{\"PolygonContour\": {\"Points\": [{\"X\":1220,\"Y\":1015},{\"X\":1270,\"Y\":1015},"
                 + "{\"X\":1270,\"Y\":1045},{\"X\":1220,\"Y\":1045},{\"X\":1220,\"Y\":1015}]}, \"PolygonHoles\": []}]}";
-            justContour.DirObstacleArea = new[] { JsonConvert.DeserializeObject<SlopeObstacleAreasPerDirection>(json) };
+            // maps for 30° and 150° only: the angles between them give no grid
+            justContour.DirObstacleArea = new[] { JsonConvert.DeserializeObject<SlopeObstacleAreasPerDirection>(json),
+                JsonConvert.DeserializeObject<SlopeObstacleAreasPerDirection>("{\"Angle\": 150, \"Obstacles\": []}") };
 
             AlleyGrid[][] rows = Generate(justContour).getAlleyGrids;
 
-            AlleyGrid grid = Assert.Single(rows.Single(), g => g.shiftmentIndex == 0);
+            Assert.Equal(new[] { 30.0, 150.0 }, rows.Select(r => r[0].angle));
+            AlleyGrid grid = Assert.Single(rows[0], g => g.shiftmentIndex == 0);
             Assert.Equal(30, grid.angle);
             Assert.Contains(grid.Alley, a => a.Points.Any(p => Math.Abs(p.X - 1220) < 0.01 || Math.Abs(p.Y - 1015) < 0.01));
             foreach (HarvesterWay alley in grid.Alley)
@@ -137,6 +140,23 @@ namespace Gasse20.Tests
                     Assert.False(x > 1220.01 && x < 1269.99 && y > 1015.01 && y < 1044.99, x + " " + y);
                 }
             }
+        }
+
+        [Fact]
+        public void DischargeNeedsAForestRoadOnTheContourOrANeighbourConnection()
+        {
+            CalcAlley calc = new CalcAlley();
+            WayPoint[] lastSegmentOnRoad = { P(0, 0, Kind.Contour), P(10, 0, Kind.Contour), P(10, 10, Kind.ForestRoad), P(0, 10, Kind.ForestRoad) };
+            Assert.True(calc.is_discharge_path_connected(calc.create_line2D_array(calc.create_point2D_array_from_areapoints(lastSegmentOnRoad))));
+
+            CalcData noRoad = Example();
+            noRoad.ForestRoads = new ForestRoad[0];
+            noRoad.ConnPoints = new ConnectionPoint[0][];
+            CalcAlley unconnected = new CalcAlley(Prepare(noRoad, out _), new BackgroundWorker { WorkerReportsProgress = true });
+            Assert.False(unconnected.isReady());
+            unconnected.generateAlleyGrids();
+            Assert.Null(unconnected.getResult().getAlleyGrids);
+            Assert.Contains("Keine Abfuhr", unconnected.getDetails());
         }
 
         [Fact]

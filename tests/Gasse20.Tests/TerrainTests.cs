@@ -9,12 +9,12 @@ namespace Gasse20.Tests
 {
     public class TerrainTests
     {
-        /// <summary>A plane rising by 0.1 a cell along the first index.</summary>
-        static float[,] Plane(int size)
+        /// <summary>A plane rising by 0.1 a cell along the first index (X), longer than wide.</summary>
+        static float[,] Plane(int width, int height)
         {
-            float[,] heights = new float[size, size];
-            for (int i = 0; i < size; i++)
-                for (int j = 0; j < size; j++)
+            float[,] heights = new float[width, height];
+            for (int i = 0; i < width; i++)
+                for (int j = 0; j < height; j++)
                     heights[i, j] = 0.1f * i;
             return heights;
         }
@@ -22,7 +22,7 @@ namespace Gasse20.Tests
         [Fact]
         public void SlopesOfATiltedPlaneAreItsGradientInTheDirectionAsked()
         {
-            float[,] plane = Plane(20);
+            float[,] plane = Plane(30, 20);
             double degrees = Math.Atan(0.1) * 180 / Math.PI;
 
             float[,,] along = Terrain.CalcSlopesNew(plane, 0);
@@ -33,15 +33,16 @@ namespace Gasse20.Tests
             Assert.Equal(10, across[10, 10, 1], 3);
 
             float[,,] framed = Terrain.CalcSlopesNew(plane, 0, 6, 4, 5);
-            Assert.Equal(10, framed.GetLength(0));
+            Assert.Equal(20, framed.GetLength(0));
             Assert.Equal(10, framed[5, 5, 0], 3);
 
             float[,,] moving = Terrain.CalcSlopes(plane, 0);
             float[,,] turned = Terrain.CalcSlopes(plane, 90);
-            Assert.Equal(degrees, moving[10, 10, 0], 1);
-            Assert.Equal(0, moving[10, 10, 1], 3);
-            Assert.Equal(0, turned[10, 10, 0], 3);
-            Assert.Equal(degrees, Math.Abs(turned[10, 10, 1]), 1);
+            Assert.Equal(0, moving[10, 10, 0], 3);
+            Assert.Equal(-degrees, moving[10, 10, 1], 3);
+            Assert.Equal(-degrees, turned[10, 10, 0], 3);
+            Assert.Equal(0, turned[10, 10, 1], 3);
+            Assert.Equal(0, moving[25, 15, 0], 3);
 
             DigitalTerrainModel dtm = new DigitalTerrainModel { TerrainHeight = plane };
             Terrain.CalcMaxSlope(ref dtm);
@@ -52,7 +53,7 @@ namespace Gasse20.Tests
         [Fact]
         public void CellsSteeperThanTheThresholdBecomeObstacles()
         {
-            DigitalTerrainModel dtm = new DigitalTerrainModel { X = 1000, Y = 2000, Slope = new float[10, 10] };
+            DigitalTerrainModel dtm = new DigitalTerrainModel { X = 1000, Y = 2000, Slope = new float[12, 10] };
             for (int y = 4; y <= 6; y++)
                 for (int x = 4; x <= 6; x++)
                     dtm.Slope[y, x] = 30;

@@ -88,6 +88,7 @@ namespace DatenBeispieleAnzeigen.Windows
             var timer = new DispatcherTimer { Interval = new TimeSpan(0, 0, 1) };
             timer.Tick += SecondlyRefresh;
             timer.Start();
+            Closed += (sender, e) => timer.Stop();
 
             var worker = new BackgroundWorker { WorkerReportsProgress = true };
             worker.DoWork += bgw_process;
@@ -143,9 +144,13 @@ namespace DatenBeispieleAnzeigen.Windows
         private void bgw_Finished(object sender, RunWorkerCompletedEventArgs e)
         {
             Status.Finished = true;
-            if (e.Error == null && e.Result is OutputData)
+            if (e.Error == null && e.Result is OutputData && ((OutputData)e.Result).getAlleyGrids != null)
             {
                 ResultData = (OutputData)e.Result;
+            }
+            else
+            {
+                MessageBox.Show(e.Error != null ? e.Error.Message : CalcAlley.getDetails(), "Keine Gassennetze erzeugt", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             Close();
         }

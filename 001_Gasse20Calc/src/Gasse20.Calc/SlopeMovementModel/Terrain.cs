@@ -47,7 +47,7 @@ namespace Gasse20.Calc
 
 			for (int y = 1; y < width - 1; y++)
 			{
-				for (int x = 1; x < width - 1; x++)
+				for (int x = 1; x < height - 1; x++)
 				{					
 					if (slope[y, x] > slopeThreshold)
 					{
@@ -84,7 +84,7 @@ namespace Gasse20.Calc
 
 			for (int y = 1; y < width - 1; y++)
 			{
-				for (int x = 1; x < width - 1; x++)
+				for (int x = 1; x < height - 1; x++)
 				{
 					if (slope[y, x] <= maxSlope)
 					{
@@ -461,8 +461,8 @@ namespace Gasse20.Calc
 
 					if (slopes.Length != 0)
 					{
-						slopeMap[y, x, 0] = (float)slopes[0].LongitudinalSlope;
-						slopeMap[y, x, 1] = (float)slopes[0].CrossSlope;
+						slopeMap[x, y, 0] = (float)slopes[0].LongitudinalSlope;
+						slopeMap[x, y, 1] = (float)slopes[0].CrossSlope;
 					}
 				}
 			}
@@ -504,8 +504,8 @@ namespace Gasse20.Calc
 				if (start.X >= 0 && start.X < terrainHeight.GetUpperBound(0) + 1 && end.X >= 0 && end.X < terrainHeight.GetUpperBound(0) + 1
 					&& start.Y >= 0 && start.Y < terrainHeight.GetUpperBound(1) + 1 && end.Y >= 0 && end.Y < terrainHeight.GetUpperBound(1) + 1)
 				{
-					float height1 = terrainHeight[(int)start.Y, (int)start.X];
-					float height2 = terrainHeight[(int)end.Y, (int)end.X];
+					float height1 = terrainHeight[(int)start.X, (int)start.Y];
+					float height2 = terrainHeight[(int)end.X, (int)end.Y];
 					slope.LongitudinalSlope = CalcSlope(new double[] { start.X, start.Y, height1 }, new double[] { end.X, end.Y, height2 });
 				}
 				if (i < slopePoints.Length && i < slopePoints2.Length)
@@ -515,8 +515,8 @@ namespace Gasse20.Calc
 					if (startSlope.X >= 0 && startSlope.X < terrainHeight.GetUpperBound(0) + 1 && endSlope.X >= 0 && endSlope.X < terrainHeight.GetUpperBound(0) + 1
 						&& startSlope.Y >= 0 && startSlope.Y < terrainHeight.GetUpperBound(1) + 1 && endSlope.Y >= 0 && endSlope.Y < terrainHeight.GetUpperBound(1) + 1)
 					{
-						float height1 = terrainHeight[(int)startSlope.Y, (int)startSlope.X];
-						float height2 = terrainHeight[(int)endSlope.Y, (int)endSlope.X];
+						float height1 = terrainHeight[(int)startSlope.X, (int)startSlope.Y];
+						float height2 = terrainHeight[(int)endSlope.X, (int)endSlope.Y];
 						slope.CrossSlope = CalcSlope(new double[] { startSlope.X, startSlope.Y, height1 }, new double[] { endSlope.X, endSlope.Y, height2 });
 					}
 				}
@@ -541,14 +541,14 @@ namespace Gasse20.Calc
 			double lengthP1P2 = Math.Sqrt(Math.Pow(p1p2dir[0], 2) + Math.Pow(p1p2dir[1], 2) + Math.Pow(p1p2dir[2], 2));
 			int lengthDirNull = 1;
 
-			return (float)((cosA / (lengthP1P2 * lengthDirNull)) * 180 / Math.PI);
+			return (float)(Math.Asin(cosA / (lengthP1P2 * lengthDirNull)) * 180 / Math.PI);
 		}
 
 		public static void CalcMaxSlope(ref DigitalTerrainModel dtm)
 		{
 			var heights = dtm.TerrainHeight;
 			var width = heights.GetUpperBound(0) + 1;
-			var height = heights.GetUpperBound(0) + 1;
+			var height = heights.GetUpperBound(1) + 1;
 			var slopes = new float[width, height];
 
 			dtm.MinSlope = float.MaxValue;
@@ -556,7 +556,7 @@ namespace Gasse20.Calc
 
 			for (int i = 1; i < width - 1; i++)
 			{
-				for (int j = 1; j < width - 1; j++)
+				for (int j = 1; j < height - 1; j++)
 				{
 					float a = heights[i - 1, j + 1];
 					float b = heights[i, j + 1];

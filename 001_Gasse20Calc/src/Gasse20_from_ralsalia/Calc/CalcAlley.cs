@@ -101,7 +101,10 @@ namespace Gasse20.Calc
             //Start the real calculation inside the class
             //need running Thread in GUI-Class to get detailed information about proceeding
 
-            this.generate_alley_grids();
+            if (readyToStart)
+            {
+                this.generate_alley_grids();
+            }
         }
 
         //UI queries this method to show actual proceed state (should be called after get_details()
@@ -236,6 +239,7 @@ namespace Gasse20.Calc
                 alleyGrids = null;
                 details += "- Keine Rückewege, keine Abfuhrwege und keine Anbindung an Rückegassen benachbarter Flächen gefunden.\n Keine Abfuhr bzw. Abtransport möglich.\n";
                 finished = true;
+                readyToStart = false;
                 return;
             }
         }
@@ -423,7 +427,7 @@ namespace Gasse20.Calc
                 }
                 if (alleysAtColumb.Count == 0)
                 {
-                    if (finished == true)
+                    if (finished == true && !unsortedGrids.Any(item => item.angleIndex > b))
                     {
                         break;
                     }
@@ -1539,7 +1543,7 @@ namespace Gasse20.Calc
             bool isConnection = false;
             if (Contour_Lines.Length != 0)
             {
-                for (int i = 0; i < Contour_Lines.Length - 1; i++)
+                for (int i = 0; i < Contour_Lines.Length; i++)
                 {
                     if (Contour_Lines[i].Type == Kind.ForestRoad)
                     {
@@ -1606,7 +1610,7 @@ namespace Gasse20.Calc
             }
 
             //-- letzter Konturpunkt ist nicht identisch mit dem ersten => füge ersten Punkt am Ende an
-            if (approx_point(solutionContourPoints[0].X, solutionContourPoints[0].Y, solutionContourPoints[solutionContourPoints.Count - 1].X, solutionContourPoints[solutionContourPoints.Count - 1].Y, Double.MinValue) == false)
+            if (approx_point(solutionContourPoints[0].X, solutionContourPoints[0].Y, solutionContourPoints[solutionContourPoints.Count - 1].X, solutionContourPoints[solutionContourPoints.Count - 1].Y, Double.Epsilon) == false)
             {
                 solutionContourPoints.Add(solutionContourPoints[0]);
             }
@@ -1627,7 +1631,7 @@ namespace Gasse20.Calc
                     solutionAbsObstacles[i].Add(new ClipperLib.IntPoint(input.ObstacleArea[i].Points[j].X * scaleForPolyCalc, input.ObstacleArea[i].Points[j].Y * scaleForPolyCalc));
                 }
 
-                if (input.ObstacleArea[i].Points[0].distance(input.ObstacleArea[i].Points[input.ObstacleArea[i].Points.Length - 1]) > Double.MinValue)
+                if (input.ObstacleArea[i].Points[0].distance(input.ObstacleArea[i].Points[input.ObstacleArea[i].Points.Length - 1]) > Double.Epsilon)
                 {
                     solutionAbsObstacles[i].Add(solutionAbsObstacles[i][0]);
                 }
