@@ -11,10 +11,12 @@ namespace Gasse20.Tests
         [Fact]
         public void CheckFaultyCalcDataAcceptsTheExampleStand()
         {
-            CheckFaultyCalcData check = new CheckFaultyCalcData(Stand.Example());
+            CalcData example = Stand.Example();
+            CheckFaultyCalcData check = new CheckFaultyCalcData(example);
 
             Assert.True(check.isCalcDataCorrect());
             Assert.Equal("", check.getDetails());
+            Assert.Equal(6, example.Area.Points.Length); // the contour is closed already and gets no second closing point
         }
 
         [Fact]
@@ -31,6 +33,12 @@ namespace Gasse20.Tests
             CheckFaultyCalcData roadCheck = new CheckFaultyCalcData(roadPoint);
             Assert.False(roadCheck.isCalcDataCorrect());
             Assert.Contains("Punktes mit dem Index (1) des Rückeweges mit dem Index (0)", roadCheck.getDetails());
+
+            CalcData noSettings = Stand.Example();
+            noSettings.SettingParameter = null;
+            CheckFaultyCalcData settingsCheck = new CheckFaultyCalcData(noSettings);
+            Assert.False(settingsCheck.isCalcDataCorrect());
+            Assert.Contains("Es liegen keine Restriktionsdaten vor", settingsCheck.getDetails());
         }
 
         [Fact]
@@ -78,6 +86,22 @@ namespace Gasse20.Tests
             Precheck crossedPrecheck = new Precheck(Prepare(crossed, out _));
 
             Assert.True(crossedPrecheck.Alright, crossedPrecheck.Details);
+        }
+
+        [Fact]
+        public void SeparationByObstacleKeepsThePiecesOfEveryObstacle()
+        {
+            System.Func<double, ObstacleArea> band = x => new ObstacleArea { Points = new[] {
+                P(x, 950, Kind.IsObstacle), P(x + 30, 950, Kind.IsObstacle), P(x + 30, 1250, Kind.IsObstacle), P(x, 1250, Kind.IsObstacle), P(x, 950, Kind.IsObstacle) } };
+            CalcData stand = Example();
+            stand.ObstacleArea = new[] { band(1200), band(1060) };
+
+            var pieces = new Precheck(stand).separationByObstacle.polygonObstacleSchneider;
+
+            Assert.Contains(pieces, piece => piece.Vertices.Any(v => v.X == 1230));
+            Assert.Contains(pieces, piece => piece.Vertices.Any(v => v.X == 1090));
+            // both crossings of an obstacle with one contour edge are taken once: no piece reaches across the obstacle
+            Assert.DoesNotContain(pieces, piece => piece.Vertices.Any(v => v.X == 1300) && piece.Vertices.Any(v => v.X == 1060));
         }
     }
 }

@@ -44,6 +44,8 @@ namespace Gasse20.Tests
             Assert.Contains(west, p => p.Type == Kind.IsForestRoad && p.Y > 1099 && p.Transport_Distance > 99);
             Assert.All(west.Where(p => p.Y < 1099), p => Assert.Equal(Kind.IsForestRoad, p.Type));
             Assert.All(west.Where(p => p.Y > 1101), p => Assert.NotEqual(Kind.IsForestRoad, p.Type));
+            // each change of kind is found by halving the step down to less than 5 mm
+            Assert.All(west.Zip(west.Skip(1), (a, b) => a.Type == b.Type ? 0 : a.distance(b)), gap => Assert.InRange(gap, 0, 0.005));
         }
 
         [Fact]
@@ -81,6 +83,23 @@ namespace Gasse20.Tests
 
             RehashCalcData.WaysThroughObstacles.Execute(crossing);
             Assert.Equal(new[] { 1200, 1220, 1260, 1280.0 }, crossing.ForestRoads.Single().Points.Select(p => p.X));
+
+            // a road beside the obstacle's vertical edges does not meet them
+            CalcData beside = Example();
+            beside.ForestRoads = new[] { new ForestRoad { Points = new[] { P(1270, 1120, Kind.IsForestRoad), P(1290, 1120, Kind.IsForestRoad) } } };
+            RehashCalcData.WaysThroughObstacles.Execute(beside);
+            Assert.Equal(new[] { 1270, 1290.0 }, beside.ForestRoads.Single().Points.Select(p => p.X));
+        }
+
+        [Fact]
+        public void CutOutAroundContourStartsAWayWhereItCrossesTheContour()
+        {
+            CalcData stand = Example();
+            stand.ForestRoads = new[] { new ForestRoad { Points = new[] { P(990, 1100, Kind.IsForestRoad), P(1050, 1100, Kind.IsForestRoad) } } };
+
+            RehashCalcData.CutOutAroundContour.Execute(stand);
+
+            Assert.Equal(new[] { (1000.0, 1100.0), (1050.0, 1100.0) }, stand.ForestRoads.Single().Points.Select(p => (p.X, p.Y)));
         }
     }
 }

@@ -219,7 +219,7 @@ namespace Gasse20.Preprocessing
                         double result_Y = (((b1.Y - b2.Y) / (b1.X - b2.X)) * (a1.X - b1.X)) + b1.Y;
                         if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                         {
-                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (a1.X >= Math.Min(b1.X, b2.X)) && (a1.X <= Math.Max(b1.X, b2.X)))
                             {
                                 double result_X = a1.X;
                                 return new Point()
@@ -240,7 +240,7 @@ namespace Gasse20.Preprocessing
                     double result_Y = (((a1.Y - a2.Y) / (a1.X - a2.X)) * (b1.X - a1.X)) + a1.Y;
                     if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                     {
-                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (b1.X >= Math.Min(a1.X, a2.X)) && (b1.X <= Math.Max(a1.X, a2.X)))
                         {
                             double result_X = b1.X;
                             return new Point()
@@ -962,7 +962,7 @@ namespace Gasse20.Preprocessing
                         double result_Y = (((b1.Y - b2.Y) / (b1.X - b2.X)) * (a1.X - b1.X)) + b1.Y;
                         if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                         {
-                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (a1.X >= Math.Min(b1.X, b2.X)) && (a1.X <= Math.Max(b1.X, b2.X)))
                             {
                                 double result_X = a1.X;
                                 return new Point()
@@ -983,7 +983,7 @@ namespace Gasse20.Preprocessing
                     double result_Y = (((a1.Y - a2.Y) / (a1.X - a2.X)) * (b1.X - a1.X)) + a1.Y;
                     if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                     {
-                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (b1.X >= Math.Min(a1.X, a2.X)) && (b1.X <= Math.Max(a1.X, a2.X)))
                         {
                             double result_X = b1.X;
                             return new Point()
@@ -1561,7 +1561,7 @@ namespace Gasse20.Preprocessing
                         double result_Y = (((b1.Y - b2.Y) / (b1.X - b2.X)) * (a1.X - b1.X)) + b1.Y;
                         if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                         {
-                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (a1.X >= Math.Min(b1.X, b2.X)) && (a1.X <= Math.Max(b1.X, b2.X)))
                             {
                                 double result_X = a1.X;
                                 return new Point()
@@ -1582,7 +1582,7 @@ namespace Gasse20.Preprocessing
                     double result_Y = (((a1.Y - a2.Y) / (a1.X - a2.X)) * (b1.X - a1.X)) + a1.Y;
                     if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                     {
-                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (b1.X >= Math.Min(a1.X, a2.X)) && (b1.X <= Math.Max(a1.X, a2.X)))
                         {
                             double result_X = b1.X;
                             return new Point()
@@ -1689,7 +1689,7 @@ namespace Gasse20.Preprocessing
 
                             for (int incrementIndex = 1; incrementIndex <= a_Maximum_Durchlauf; incrementIndex++)
                             {
-                                step_Down = new WayPoint(step_Up.X + (x_Step / (incrementIndex * 2)), step_Up.Y + (y_Step / (incrementIndex * 2)), Kind.Unknown, null);
+                                step_Down = new WayPoint(step_Up.X + (x_Step / Math.Pow(2, incrementIndex)), step_Up.Y + (y_Step / Math.Pow(2, incrementIndex)), Kind.Unknown, null);
                                 step_Down = determineTypeOfContourPoint(input, step_Down);
                                 if (step_Down.Type == last.Type)
                                 {
@@ -1715,7 +1715,7 @@ namespace Gasse20.Preprocessing
 
                         for (int incrementIndex = 1; incrementIndex <= a_Maximum_Durchlauf; incrementIndex++)
                         {
-                            step_Down = new WayPoint(step_Up.X + (x_Step / (incrementIndex * 2)), step_Up.Y + (y_Step / (incrementIndex * 2)), Kind.Unknown, null);
+                            step_Down = new WayPoint(step_Up.X + (x_Step / Math.Pow(2, incrementIndex)), step_Up.Y + (y_Step / Math.Pow(2, incrementIndex)), Kind.Unknown, null);
                             step_Down = determineTypeOfContourPoint(input, step_Down);
                             if (step_Down.Type == last.Type)
                             {
@@ -1960,7 +1960,7 @@ namespace Gasse20.Preprocessing
                         double result_Y = (((b1.Y - b2.Y) / (b1.X - b2.X)) * (a1.X - b1.X)) + b1.Y;
                         if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                         {
-                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (a1.X >= Math.Min(b1.X, b2.X)) && (a1.X <= Math.Max(b1.X, b2.X)))
                             {
                                 double result_X = a1.X;
                                 return new Point()
@@ -1981,7 +1981,7 @@ namespace Gasse20.Preprocessing
                     double result_Y = (((a1.Y - a2.Y) / (a1.X - a2.X)) * (b1.X - a1.X)) + a1.Y;
                     if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                     {
-                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (b1.X >= Math.Min(a1.X, a2.X)) && (b1.X <= Math.Max(a1.X, a2.X)))
                         {
                             double result_X = b1.X;
                             return new Point()
@@ -2324,9 +2324,9 @@ namespace Gasse20.Preprocessing
                             Points = tempForwarderWayPoints.ToArray(),
                             Width = input.SettingParameter.forwarderWayWidth
                         });
-                        tempForwarderWayPoints.Clear();
                         counter++;
                     }
+                    tempForwarderWayPoints.Clear();
                 }
 
                 for (int i = 0; i < finalForwarderWays.Count; i++)
@@ -2391,7 +2391,7 @@ namespace Gasse20.Preprocessing
                         double result_Y = (((b1.Y - b2.Y) / (b1.X - b2.X)) * (a1.X - b1.X)) + b1.Y;
                         if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                         {
-                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                            if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (a1.X >= Math.Min(b1.X, b2.X)) && (a1.X <= Math.Max(b1.X, b2.X)))
                             {
                                 double result_X = a1.X;
                                 return new Point()
@@ -2412,7 +2412,7 @@ namespace Gasse20.Preprocessing
                     double result_Y = (((a1.Y - a2.Y) / (a1.X - a2.X)) * (b1.X - a1.X)) + a1.Y;
                     if ((result_Y <= Math.Max(a1.Y, a2.Y)) && (result_Y <= Math.Max(b1.Y, b2.Y)))
                     {
-                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)))
+                        if ((result_Y >= Math.Min(a1.Y, a2.Y)) && (result_Y >= Math.Min(b1.Y, b2.Y)) && (b1.X >= Math.Min(a1.X, a2.X)) && (b1.X <= Math.Max(a1.X, a2.X)))
                         {
                             double result_X = b1.X;
                             return new Point()

@@ -54,13 +54,13 @@ namespace Gasse20.Preprocessing
                 if (!onePointIsNull)
                 {
                     double dist_a_b = input.Area.Points[0].distance(input.Area.Points[input.Area.Points.Length - 1]);
-                    if (dist_a_b > input.SettingParameter.deviation_Tolerance)
+                    if (input.SettingParameter != null && dist_a_b > input.SettingParameter.deviation_Tolerance)
                     {
                         infoMessage += "-Der letzte und erste Punkt der Kontur stimmen nicht überein (geschlossenenes Polygon)\n" +
                             "(input.Area.Points[0]!= input.Area.Points[input.Area.Points.Length-1])\n";
                         usableCalcData = false;
                     }
-                    else if (dist_a_b > double.MinValue)
+                    else if (dist_a_b > double.Epsilon)
                     {
                         input.Area.Points = GetClosedArea(input.Area.Points);
                     }

@@ -184,7 +184,8 @@ namespace Gasse20.Preprocessing
                 }
                 double x_min = (b1.Y - b2.Y) / (b1.X - b2.X) * (a1.X - b1.X) + b1.Y;
 
-                if (x_min <= Math.Max(a1.Y,a2.Y) && x_min <= Math.Max(b1.Y, b2.Y) && x_min >= Math.Min(a1.Y, a2.Y) && x_min >= Math.Min(b1.Y, b2.Y))
+                if (x_min <= Math.Max(a1.Y,a2.Y) && x_min <= Math.Max(b1.Y, b2.Y) && x_min >= Math.Min(a1.Y, a2.Y) && x_min >= Math.Min(b1.Y, b2.Y)
+                    && a1.X >= Math.Min(b1.X, b2.X) && a1.X <= Math.Max(b1.X, b2.X))
                 {
                     
                     double res_x, res_y;
@@ -197,7 +198,8 @@ namespace Gasse20.Preprocessing
             if (double.IsInfinity((b1.Y - b2.Y) / (b1.X - b2.X)))
             {
                 double x_max = (a1.Y - a2.Y) / (a1.X - a2.X) * (b1.X - a1.X) + a1.Y;
-                if (x_max <= Math.Max(a1.Y, a2.Y) && x_max <= Math.Max(b1.Y, b2.Y) && x_max >= Math.Min(a1.Y, a2.Y) && x_max >= Math.Min(b1.Y, b2.Y))
+                if (x_max <= Math.Max(a1.Y, a2.Y) && x_max <= Math.Max(b1.Y, b2.Y) && x_max >= Math.Min(a1.Y, a2.Y) && x_max >= Math.Min(b1.Y, b2.Y)
+                    && b1.X >= Math.Min(a1.X, a2.X) && b1.X <= Math.Max(a1.X, a2.X))
                 {
                     
                    double res_x, res_y;
@@ -583,13 +585,17 @@ namespace Gasse20.Preprocessing
 
                         for (int i = 0; i < intersections.Count; i++)
                         {
+                            if (i > 0 && intersections[i - 1].index_contour_neighborpoints[0] == intersections[i].index_contour_neighborpoints[0])
+                            {
+                                continue; //gehört schon zur Gruppe des vorigen Schnittpunkts
+                            }
                             List<IntersectionObstacleAndContour> intersection_help = new List<IntersectionObstacleAndContour>();
 
                             intersection_help.Add(intersections[i]);
 
-                            for (int j = (i + 1) % intersections.Count; j != i; j = (j + 1) % intersections.Count)
+                            for (int j = i + 1; j <= intersections.Count; j++)
                             {
-                                if (intersections[j].index_contour_neighborpoints[0] == intersections[i].index_contour_neighborpoints[0])
+                                if (j < intersections.Count && intersections[j].index_contour_neighborpoints[0] == intersections[i].index_contour_neighborpoints[0])
                                 {
                                     intersection_help.Add(intersections[j]);
                                 }
@@ -747,7 +753,7 @@ namespace Gasse20.Preprocessing
                             calc_area_size_of_polygon2(contour_polygon);
 
                         }
-                        this.polygonObstacleSchneider = neu_obstacle_area_polygons.ToArray();
+                        this.polygonObstacleSchneider = this.polygonObstacleSchneider.Concat(neu_obstacle_area_polygons).ToArray();
                     }
 
                     new_obstacle_seperator.intersections = intersections.ToArray();
