@@ -17,8 +17,8 @@ namespace DatenBeispieleAnzeigen
 
             min_x = 8.988465674311579E+307;
             min_y = 8.988465674311579E+307;
-            max_y = 0;
-            max_x = 0;
+            max_y = -8.988465674311579E+307;
+            max_x = -8.988465674311579E+307;
             shiftX = 0;
             shiftY = 0;
 

@@ -641,7 +641,17 @@ namespace DatenBeispieleAnzeigen
             ButtonVoreinstellungen.Visibility = Visibility.Hidden;
 
 
-            input.SettingParameter = getSettingParameter();
+            try
+            {
+                input.SettingParameter = getSettingParameter();
+            }
+            catch (FormatException)
+            {
+                label_Information.Content = "Die Voreinstellungen enthalten ein leeres oder nicht numerisches Feld.";
+                GridVoreinstellungen.Visibility = Visibility.Visible;
+                ButtonVoreinstellungen.Visibility = Visibility.Visible;
+                return;
+            }
 
             CheckFaultyCalcData faltyCheck = new CheckFaultyCalcData(input);
             if (faltyCheck.isCalcDataCorrect())
@@ -762,9 +772,7 @@ namespace DatenBeispieleAnzeigen
 
         private void drawingObstacleTrenner(MathNet.Spatial.Euclidean.Polygon2D[] polys)
         {
-            int i = 1;
-            Point2D[] points = polys[i].Vertices.ToArray();
-            for (int j = 0; j < points.Length - 1; j++)
+            foreach (LineSegment2D edge in polys.SelectMany(poly => poly.Edges))
             {
 
                 Line l = new Line();
@@ -772,10 +780,10 @@ namespace DatenBeispieleAnzeigen
                 l.VerticalAlignment = VerticalAlignment.Center;
                 l.StrokeThickness = 3;
 
-                l.X1 = adjustViewX(points[j].X);
-                l.Y1 = adjustViewY(points[j].Y);
-                l.X2 = adjustViewX(points[j + 1].X);
-                l.Y2 = adjustViewY(points[j + 1].Y);
+                l.X1 = adjustViewX(edge.StartPoint.X);
+                l.Y1 = adjustViewY(edge.StartPoint.Y);
+                l.X2 = adjustViewX(edge.EndPoint.X);
+                l.Y2 = adjustViewY(edge.EndPoint.Y);
                 l.Stroke = Brushes.LightYellow;
                 canvas.Children.Add(l);
             }
@@ -896,8 +904,8 @@ namespace DatenBeispieleAnzeigen
             {
                 min_x = double.MaxValue / 2;
                 min_y = double.MaxValue / 2;
-                max_y = 0;
-                max_x = 0;
+                max_y = -double.MaxValue / 2;
+                max_x = -double.MaxValue / 2;
                 shiftX = 0;
                 shiftY = 0;
 

@@ -10,6 +10,7 @@ namespace DatenBeispieleAnzeigen.Pages
         #region Konstruktor / Ctr
         public PageVorverarbeitung()
         {
+            InitializeComponent();
         }
         #endregion
     }

@@ -48,7 +48,7 @@ namespace DatenBeispieleAnzeigen.ViewModels
                 _restzeitWertSekunden = value;
                 RestzeitSekunden = (value % 60).ToString("0");
                 RestzeitMinuten = ((value / 60) % 60).ToString("0");
-                RestzeitStunden = ((value / 3600) % 24).ToString("0");
+                RestzeitStunden = (value / 3600).ToString("0");
             }
         }
 

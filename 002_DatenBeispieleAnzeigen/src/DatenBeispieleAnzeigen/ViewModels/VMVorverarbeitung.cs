@@ -45,7 +45,7 @@ namespace DatenBeispieleAnzeigen.ViewModels
                 RaisePropertyChangedEvent("RestzeitWertSekunden");
                 RestzeitSekunden = (value % 60).ToString("0");
                 RestzeitMinuten = ((value / 60) % 60).ToString("0");
-                RestzeitStunden = ((value / 3600) % 24).ToString("0");
+                RestzeitStunden = (value / 3600).ToString("0");
             }
         }
 

@@ -85,6 +85,7 @@ namespace DatenBeispieleAnzeigen.Windows
             };
             timer.Tick += SecondlyRefresh;
             timer.Start();
+            Closed += (sender, e) => timer.Stop();
 
             //Hintergrundabeiter
             BackgroundWorker bgw_preprocess = new BackgroundWorker { WorkerReportsProgress = true };
@@ -201,7 +202,11 @@ namespace DatenBeispieleAnzeigen.Windows
         {
             //status update
             Status.Finished = true;
-            if (e.Result is Tuple<CalcData, CalcData>)
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, "Fehler bei der Vorverarbeitung", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
+            else if (e.Result is Tuple<CalcData, CalcData>)
             {
                 //ggf. an den "parent" übergeben, dass dies hier gut gegangen ist.
                 Tuple<CalcData, CalcData> result = (Tuple<CalcData, CalcData>)e.Result;

@@ -104,7 +104,7 @@ namespace DatenBeispieleAnzeigen
                 polygon.Opacity = 0.9;
                 polygon.Fill = new SolidColorBrush() { Color = Colors.Red };
 
-                for (int i = 0; i < contour.Length - 1; i++)
+                for (int i = 0; i < contour.Length; i++)
                 {
                     polygon.Points.Add(new Point(adjustViewX(contour[i].X), adjustViewY(contour[i].Y)));
                 }

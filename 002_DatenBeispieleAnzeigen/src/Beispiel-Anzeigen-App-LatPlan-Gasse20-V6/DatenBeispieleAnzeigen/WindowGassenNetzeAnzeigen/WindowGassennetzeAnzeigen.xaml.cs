@@ -910,6 +910,7 @@ namespace DatenBeispieleAnzeigen
             if (IndexWinkel != (int)(Slider_Winkel.Value + 0.5))
             {
                 gridChanged = true;
+                indexVerschiebung = Math.Min(indexVerschiebung, grids[(int)(Slider_Winkel.Value + 0.5)].Length - 1); //der neue Winkel kann weniger Verschiebungen haben
                 IndexWinkel = (int)(Slider_Winkel.Value + 0.5);
                 LabelWinkel.Content = "Winkel zur HWR: " + grids[IndexWinkel][IndexVerschiebung].target_criteria.deviationOrthogonalWindDirection.ToString("0.###") + " °";
                 if (Slider_Verschiebung.Value > grids[IndexWinkel].Length - 1)
@@ -918,6 +919,10 @@ namespace DatenBeispieleAnzeigen
                     Slider_Verschiebung.Maximum = grids[IndexWinkel].Length - 1;
                     IndexVerschiebung = (int)(Slider_Verschiebung.Value + 0.5);
                     LabelVerschiebung.Content = "Parallelverschiebung: " + (IndexVerschiebung * input.SettingParameter.shift_Increment).ToString("0") + " m";
+                }
+                else
+                {
+                    Slider_Verschiebung.Maximum = grids[IndexWinkel].Length - 1;
                 }
             }
             else if (IndexVerschiebung != (int)(Slider_Verschiebung.Value + 0.5))
@@ -993,6 +998,7 @@ namespace DatenBeispieleAnzeigen
         private void ButtonFavoritAnzeigen_Click(object sender, RoutedEventArgs e)
         {
             gassenetzChangedWithButton = true;
+            indexVerschiebung = 0; //gibt es bei jedem Winkel, bis der Favorit seine Verschiebung setzt
 
             String Name = (sender as MenuItem).Name;
             if (Name != null)
@@ -1438,6 +1444,7 @@ namespace DatenBeispieleAnzeigen
 
                 if (IndexWinkel != HeaderOrItem.indexAngle)
                 {
+                    indexVerschiebung = 0; //gibt es bei jedem Winkel, bis die Verschiebung des Netzes gesetzt wird
                     IndexWinkel = HeaderOrItem.indexAngle;
                 }
                 if (IndexVerschiebung != HeaderOrItem.indexShiftment)
