@@ -100,6 +100,8 @@ namespace Gasse20.Tests
 
             Assert.Contains(pieces, piece => piece.Vertices.Any(v => v.X == 1230));
             Assert.Contains(pieces, piece => piece.Vertices.Any(v => v.X == 1090));
+            // the piece west of an obstacle follows the contour across its first point
+            Assert.Contains(pieces, piece => piece.Vertices.Any(v => v.X == 1000 && v.Y == 1200) && piece.Vertices.Any(v => v.X == 1060));
             // both crossings of an obstacle with one contour edge are taken once: no piece reaches across the obstacle
             Assert.DoesNotContain(pieces, piece => piece.Vertices.Any(v => v.X == 1300) && piece.Vertices.Any(v => v.X == 1060));
         }

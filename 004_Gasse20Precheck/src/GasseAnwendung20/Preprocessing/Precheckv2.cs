@@ -692,8 +692,8 @@ namespace Gasse20.Preprocessing
                                                     intersections_sorted[i].coord_intersection.Y));
 
                                 for (int j = intersections_sorted[i].index_contour_neighborpoints[1];
-                                    j <= intersections_sorted[(i + 1) % intersections_sorted.Count].index_contour_neighborpoints[0];
-                                    j++)
+                                    j != (intersections_sorted[(i + 1) % intersections_sorted.Count].index_contour_neighborpoints[0] + 1) % (contour_points.Length - 1);
+                                    j = (j + 1) % (contour_points.Length - 1)) //auch über den Anfangspunkt der Kontur hinweg
                                 {
                                     help_points.Add(new Point2D(contour_points[j].X, contour_points[j].Y));
                                 }
