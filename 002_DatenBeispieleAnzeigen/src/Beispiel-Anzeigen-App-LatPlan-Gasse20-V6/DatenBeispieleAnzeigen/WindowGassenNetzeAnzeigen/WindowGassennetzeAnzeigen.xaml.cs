@@ -66,6 +66,7 @@ namespace DatenBeispieleAnzeigen
             }
             set
             {
+                indexVerschiebung = Math.Min(indexVerschiebung, grids[value].Length - 1); //der neue Winkel kann weniger Verschiebungen haben
                 indexWinkel = value;
                 if (tableDataManager != null && listViewTabelle != null)
                 {
@@ -910,7 +911,6 @@ namespace DatenBeispieleAnzeigen
             if (IndexWinkel != (int)(Slider_Winkel.Value + 0.5))
             {
                 gridChanged = true;
-                indexVerschiebung = Math.Min(indexVerschiebung, grids[(int)(Slider_Winkel.Value + 0.5)].Length - 1); //der neue Winkel kann weniger Verschiebungen haben
                 IndexWinkel = (int)(Slider_Winkel.Value + 0.5);
                 LabelWinkel.Content = "Winkel zur HWR: " + grids[IndexWinkel][IndexVerschiebung].target_criteria.deviationOrthogonalWindDirection.ToString("0.###") + " °";
                 if (Slider_Verschiebung.Value > grids[IndexWinkel].Length - 1)
@@ -998,7 +998,6 @@ namespace DatenBeispieleAnzeigen
         private void ButtonFavoritAnzeigen_Click(object sender, RoutedEventArgs e)
         {
             gassenetzChangedWithButton = true;
-            indexVerschiebung = 0; //gibt es bei jedem Winkel, bis der Favorit seine Verschiebung setzt
 
             String Name = (sender as MenuItem).Name;
             if (Name != null)
@@ -1444,7 +1443,6 @@ namespace DatenBeispieleAnzeigen
 
                 if (IndexWinkel != HeaderOrItem.indexAngle)
                 {
-                    indexVerschiebung = 0; //gibt es bei jedem Winkel, bis die Verschiebung des Netzes gesetzt wird
                     IndexWinkel = HeaderOrItem.indexAngle;
                 }
                 if (IndexVerschiebung != HeaderOrItem.indexShiftment)
