@@ -13,16 +13,16 @@ namespace Gasse20.Model
 
         public void refreshWayPointsAidWayPointLines()
         {
-            var Points = new List<WayPoint>();
+            var pointList = new List<WayPoint>();
             foreach (var line in Lines)
             {
                 for (int i=0; i < line.pointsOnSameLine.Length-1; i++)
                 {
-                    Points.Add(line.pointsOnSameLine[i]);
+                    pointList.Add(line.pointsOnSameLine[i]);
                 }
             }
-            Points.Add(Lines[0].pointsOnSameLine[0]);
-            this.Points = Points.ToArray();
+            pointList.Add(Lines[0].pointsOnSameLine[0]);
+            this.Points = pointList.ToArray();
 
             //refresh Waypoints because some now is other is better
             for (int j = 0; j < this.Points.Length-1; j++)

@@ -36,7 +36,7 @@ namespace Gasse20.Model
             {
                 arr[i] = Points[i];
             }
-            arr[index] = new WayPoint(newPoint); ;
+            arr[index] = new WayPoint(newPoint);
             for (int i = index+1; i<arr.Length; i++)
             {
                 arr[i] = Points[i-1];
@@ -51,7 +51,7 @@ namespace Gasse20.Model
             {
                 arr[i] = Points[i];
             }
-            arr[arr.Length - 2] = new WayPoint(newPoint); ;
+            arr[arr.Length - 2] = new WayPoint(newPoint);
             arr[arr.Length - 1] = Points[Points.Length - 1];
             Points = arr;
         }
