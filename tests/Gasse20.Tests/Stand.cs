@@ -20,7 +20,7 @@ namespace Gasse20.Tests
             RehashCalcData.ClipWays.Execute(input);
             RehashCalcData.WaysThroughObstacles.Execute(input);
             RehashCalcData.AddTransportDistancesToWaysAndRoads.Execute(input);
-            RehashCalcData.RehastContour.Execute(input);
+            RehashCalcData.RehashContour.Execute(input);
             withSurroundings = input.Clone();
             CalcData justContour = withSurroundings.Clone();
             RehashCalcData.CutOutAroundContour.Execute(justContour);

@@ -659,7 +659,7 @@ namespace DatenBeispieleAnzeigen
                 RehashCalcData.ClipWays.Execute(input);
                 RehashCalcData.WaysThroughObstacles.Execute(input);
                 RehashCalcData.AddTransportDistancesToWaysAndRoads.Execute(input);
-                RehashCalcData.RehastContour.Execute(input);
+                RehashCalcData.RehashContour.Execute(input);
 
                 inputWithSourroundings = input.Clone();
 

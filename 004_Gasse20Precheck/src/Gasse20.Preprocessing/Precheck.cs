@@ -57,7 +57,7 @@ namespace Gasse20.Preprocessing
         }
 
 
-        #region g
+        #region helpers
 
         /// <summary>
         /// if the Area hasn't the same start and endpoint it will make it
@@ -182,30 +182,30 @@ namespace Gasse20.Preprocessing
 
                     return null;
                 }
-                double x_min = (b1.Y - b2.Y) / (b1.X - b2.X) * (a1.X - b1.X) + b1.Y;
+                double y = (b1.Y - b2.Y) / (b1.X - b2.X) * (a1.X - b1.X) + b1.Y;
 
-                if (x_min <= Math.Max(a1.Y,a2.Y) && x_min <= Math.Max(b1.Y, b2.Y) && x_min >= Math.Min(a1.Y, a2.Y) && x_min >= Math.Min(b1.Y, b2.Y)
+                if (y <= Math.Max(a1.Y,a2.Y) && y <= Math.Max(b1.Y, b2.Y) && y >= Math.Min(a1.Y, a2.Y) && y >= Math.Min(b1.Y, b2.Y)
                     && a1.X >= Math.Min(b1.X, b2.X) && a1.X <= Math.Max(b1.X, b2.X))
                 {
                     
                     double res_x, res_y;
                     res_x = a1.X;
-                    res_y = x_min;
+                    res_y = y;
                     return new Point { X = res_x, Y = res_y };
                 }
                 return null;
             }
             if (double.IsInfinity((b1.Y - b2.Y) / (b1.X - b2.X)))
             {
-                double x_max = (a1.Y - a2.Y) / (a1.X - a2.X) * (b1.X - a1.X) + a1.Y;
-                if (x_max <= Math.Max(a1.Y, a2.Y) && x_max <= Math.Max(b1.Y, b2.Y) && x_max >= Math.Min(a1.Y, a2.Y) && x_max >= Math.Min(b1.Y, b2.Y)
+                double y = (a1.Y - a2.Y) / (a1.X - a2.X) * (b1.X - a1.X) + a1.Y;
+                if (y <= Math.Max(a1.Y, a2.Y) && y <= Math.Max(b1.Y, b2.Y) && y >= Math.Min(a1.Y, a2.Y) && y >= Math.Min(b1.Y, b2.Y)
                     && b1.X >= Math.Min(a1.X, a2.X) && b1.X <= Math.Max(a1.X, a2.X))
                 {
                     
                    double res_x, res_y;
 
                     res_x = b1.X;
-                    res_y = x_max;
+                    res_y = y;
 
                     return new Point { X = res_x, Y = res_y };
                 }
@@ -828,7 +828,7 @@ namespace Gasse20.Preprocessing
 
                 foreach (var obstSep in this.obstacleSeperatorsWithConnPoint)//each obstacle
                 {
-                    bool connect_conectpointed_to_wayPoint = false;
+                    bool both_sides_connected = false;
 
 
                     WayPoint[] points_of_obstacle = input.ObstacleArea[obstSep.obsticle_index].Points;
@@ -836,19 +836,19 @@ namespace Gasse20.Preprocessing
 
                     foreach (var connPoints in obstSep.connPoints)//each connectionPoint
                     {
-                        if (connect_conectpointed_to_wayPoint)
+                        if (both_sides_connected)
                         {
                             break;
                         }
                         foreach (var forwWay in input.ForwarderWays)//each forwarderway
                         {
-                            if (connect_conectpointed_to_wayPoint)
+                            if (both_sides_connected)
                             {
                                 break;
                             }
                             for (int i = 0; i < forwWay.Points.Length - 1; i++)//each section in forwarderway
                             {
-                                if (connect_conectpointed_to_wayPoint)
+                                if (both_sides_connected)
                                 {
                                     break;
                                 }
@@ -875,25 +875,25 @@ namespace Gasse20.Preprocessing
                                     if (intersections.Count > 1)
                                     {
                                         //Kardinalpunkt liegt auf dem Weg und es schneidet das Hindernis, also verbindet es beide Seiten des Hindernisses
-                                        connect_conectpointed_to_wayPoint = true;
+                                        both_sides_connected = true;
                                         break;
                                     }
                                 }
                             }
                         }
-                        if (connect_conectpointed_to_wayPoint)
+                        if (both_sides_connected)
                         {
                             break;
                         }
                         foreach (var forestRoad in input.ForestRoads)//each forestroads
                         {
-                            if (connect_conectpointed_to_wayPoint)
+                            if (both_sides_connected)
                             {
                                 break;
                             }
                             for (int i = 0; i < forestRoad.Points.Length - 1; i++)//each section in forestRoads
                             {
-                                if (connect_conectpointed_to_wayPoint)
+                                if (both_sides_connected)
                                 {
                                     break;
                                 }
@@ -919,14 +919,14 @@ namespace Gasse20.Preprocessing
                                     if (intersections.Count > 1)
                                     {
                                         //Kardinalpunkt liegt auf dem Weg und es schneidet das Hindernis, also verbindet es beide Seiten des Hindernisses
-                                        connect_conectpointed_to_wayPoint = true;
+                                        both_sides_connected = true;
                                         break;
                                     }
                                 }
                             }
                         }
                     }
-                    if (!connect_conectpointed_to_wayPoint)//there hasn't been any cardinalpoint or connectionpoints wich connect the both sides of the obstacle 
+                    if (!both_sides_connected)//there hasn't been any cardinalpoint or connectionpoints wich connect the both sides of the obstacle 
                     {
                         alright_ = false;
                         this.Details += "-Für das Hindernis mit dem Index ("+ obstSep.obsticle_index +") existiert zwar ein Kardinalpunkt,\n" +

@@ -16,7 +16,7 @@ namespace Gasse20.Preprocessing
             AddTransportDistancesToWaysAndRoads.Execute(rawInput);
 
             // Kontur neu zuscheiden
-            RehastContour.Execute(rawInput);
+            RehashContour.Execute(rawInput);
             CutOutAroundContour.Execute(rawInput);
         }
         public class ClipWays
@@ -1108,22 +1108,22 @@ namespace Gasse20.Preprocessing
 
             private static Polygon2D convertToSpatialPolygon(WayPoint[] points)
             {
-                Point2D[] ally = new Point2D[points.Length];
+                Point2D[] spatialPoints = new Point2D[points.Length];
                 for (int ix = 0; ix < points.Length; ix++)
                 {
-                    ally[ix] = new Point2D(points[ix].X, points[ix].Y);
+                    spatialPoints[ix] = new Point2D(points[ix].X, points[ix].Y);
                 }
-                return new Polygon2D(ally);
+                return new Polygon2D(spatialPoints);
             }
 
             private static Point2D[] convertToSpatialPointArray(WayPoint[] points)
             {
-                Point2D[] ally = new Point2D[points.Length];
+                Point2D[] spatialPoints = new Point2D[points.Length];
                 for (int ix = 0; ix < points.Length; ix++)
                 {
-                    ally[ix] = new Point2D(points[ix].X, points[ix].Y);
+                    spatialPoints[ix] = new Point2D(points[ix].X, points[ix].Y);
                 }
-                return ally;
+                return spatialPoints;
             }
         }
 
@@ -1271,30 +1271,30 @@ namespace Gasse20.Preprocessing
                         var rückewegPointList = rückewegNode.Points.ToList();
 
                         //search intersections
-                        for (int rueckewegPointListIndex = 0; rueckewegPointListIndex < abfuhrwegPointList.Count - 1; rueckewegPointListIndex++)
+                        for (int abfuhrwegPointListIndex = 0; abfuhrwegPointListIndex < abfuhrwegPointList.Count - 1; abfuhrwegPointListIndex++)
                         {
-                            for (int abfuhrwegPointListIndex = 0; abfuhrwegPointListIndex < rückewegPointList.Count - 1; abfuhrwegPointListIndex++)
+                            for (int rueckewegPointListIndex = 0; rueckewegPointListIndex < rückewegPointList.Count - 1; rueckewegPointListIndex++)
                             {
                                 //calculate intersection point
-                                var intersectionPoint = intersection_between2lines(abfuhrwegPointList[rueckewegPointListIndex], abfuhrwegPointList[rueckewegPointListIndex + 1],
-                                    rückewegPointList[abfuhrwegPointListIndex], rückewegPointList[abfuhrwegPointListIndex + 1]);
+                                var intersectionPoint = intersection_between2lines(abfuhrwegPointList[abfuhrwegPointListIndex], abfuhrwegPointList[abfuhrwegPointListIndex + 1],
+                                    rückewegPointList[rueckewegPointListIndex], rückewegPointList[rueckewegPointListIndex + 1]);
                                 if (intersectionPoint != null)
                                 {
                                     //add intersection to both WayPointLists
-                                    rückewegPointList.Insert(abfuhrwegPointListIndex + 1, new WayPoint()
+                                    rückewegPointList.Insert(rueckewegPointListIndex + 1, new WayPoint()
                                     {
                                         Type = Kind.Rueckweg,
                                         X = intersectionPoint.X,
                                         Y = intersectionPoint.Y
                                     });
-                                    abfuhrwegPointListIndex++;
-                                    abfuhrwegPointList.Insert(rueckewegPointListIndex + 1, new WayPoint()
+                                    rueckewegPointListIndex++;
+                                    abfuhrwegPointList.Insert(abfuhrwegPointListIndex + 1, new WayPoint()
                                     {
                                         Type = Kind.Abfuhrweg,
                                         X = intersectionPoint.X,
                                         Y = intersectionPoint.Y
                                     });
-                                    rueckewegPointListIndex++;
+                                    abfuhrwegPointListIndex++;
                                 }
                             }
                         }
@@ -1638,7 +1638,7 @@ namespace Gasse20.Preprocessing
         /**********************************************************************************************************************************************/
         /**********************************************************************************************************************************************/
 
-        public class RehastContour
+        public class RehashContour
         {
             public static void Execute(CalcData input)
             {
@@ -1685,7 +1685,7 @@ namespace Gasse20.Preprocessing
                             // Binary Search
                             var step_Down = new WayPoint();
                             var step_Up = new WayPoint(last);
-                            var heavenly_Step_Down = new WayPoint(next);
+                            var step_Changed = new WayPoint(next);
 
                             for (int incrementIndex = 1; incrementIndex <= a_Maximum_Durchlauf; incrementIndex++)
                             {
@@ -1697,11 +1697,11 @@ namespace Gasse20.Preprocessing
                                 }
                                 else
                                 {
-                                    heavenly_Step_Down = new WayPoint(step_Down);
+                                    step_Changed = new WayPoint(step_Down);
                                 }
                             }
                             tempPointList.Add(new WayPoint(step_Up));
-                            tempPointList.Add(new WayPoint(heavenly_Step_Down));
+                            tempPointList.Add(new WayPoint(step_Changed));
                         }
                         last = next;
                     }
@@ -1711,7 +1711,7 @@ namespace Gasse20.Preprocessing
                         // Binary Search
                         var step_Down = new WayPoint();
                         var step_Up = new WayPoint(last);
-                        var heavenly_Step_Down = new WayPoint(next);
+                        var step_Changed = new WayPoint(next);
 
                         for (int incrementIndex = 1; incrementIndex <= a_Maximum_Durchlauf; incrementIndex++)
                         {
@@ -1724,11 +1724,11 @@ namespace Gasse20.Preprocessing
                             }
                             else
                             {
-                                heavenly_Step_Down = new WayPoint(step_Down);
+                                step_Changed = new WayPoint(step_Down);
                             }
                         }
                         tempPointList.Add(new WayPoint(step_Up));
-                        tempPointList.Add(new WayPoint(heavenly_Step_Down));
+                        tempPointList.Add(new WayPoint(step_Changed));
                     }
                     area.Lines[index] = new ContourLine(pointList[index], tempPointList, pointList[index + 1]);
                 }
@@ -1781,13 +1781,13 @@ namespace Gasse20.Preprocessing
                             temporaryContourPoint.Type = Kind.Rueckweg;
                             return temporaryContourPoint;
                         }
-                        var chrimson_point = isPointOnLine(rueckewege[IX_rueckewege].Points[IY_rueckewege], rueckewege[IX_rueckewege].Points[IY_rueckewege + 1], temporaryContourPoint, restrictions.deviation_Tolerance);
-                        if (chrimson_point != null)
+                        var pointOnRoad = isPointOnLine(rueckewege[IX_rueckewege].Points[IY_rueckewege], rueckewege[IX_rueckewege].Points[IY_rueckewege + 1], temporaryContourPoint, restrictions.deviation_Tolerance);
+                        if (pointOnRoad != null)
                         {
                             if (rueckewege[IX_rueckewege].Points[IY_rueckewege].Transport_Distance != null && rueckewege[IX_rueckewege].Points[IY_rueckewege + 1].Transport_Distance != null)
                             {
-                                var a = rueckewege[IX_rueckewege].Points[IY_rueckewege].Transport_Distance.Value + rueckewege[IX_rueckewege].Points[IY_rueckewege].distance(chrimson_point);
-                                var b = rueckewege[IX_rueckewege].Points[IY_rueckewege + 1].Transport_Distance.Value + rueckewege[IX_rueckewege].Points[IY_rueckewege + 1].distance(chrimson_point);
+                                var a = rueckewege[IX_rueckewege].Points[IY_rueckewege].Transport_Distance.Value + rueckewege[IX_rueckewege].Points[IY_rueckewege].distance(pointOnRoad);
+                                var b = rueckewege[IX_rueckewege].Points[IY_rueckewege + 1].Transport_Distance.Value + rueckewege[IX_rueckewege].Points[IY_rueckewege + 1].distance(pointOnRoad);
                                 temporaryContourPoint.Transport_Distance = Math.Min(a, b);
                             }
                             else
@@ -2029,12 +2029,12 @@ namespace Gasse20.Preprocessing
 
             public static MathNet.Spatial.Euclidean.Polygon2D points_to_polygon(WayPoint[] ori_points)
             {
-                var ally = new MathNet.Spatial.Euclidean.Point2D[ori_points.Length];
-                for (int ix = 0; ix < ally.Length; ix++)
+                var spatialPoints = new MathNet.Spatial.Euclidean.Point2D[ori_points.Length];
+                for (int ix = 0; ix < spatialPoints.Length; ix++)
                 {
-                    ally[ix] = new MathNet.Spatial.Euclidean.Point2D(ori_points[ix].X, ori_points[ix].Y);
+                    spatialPoints[ix] = new MathNet.Spatial.Euclidean.Point2D(ori_points[ix].X, ori_points[ix].Y);
                 }
-                return new MathNet.Spatial.Euclidean.Polygon2D(ally);
+                return new MathNet.Spatial.Euclidean.Polygon2D(spatialPoints);
             }
         }
 
@@ -2050,14 +2050,14 @@ namespace Gasse20.Preprocessing
                 var tempForestRoadPoints = new List<WayPoint>();
                 foreach (ForestRoad rueckewegeEntries in input.ForestRoads)
                 {
-                    bool isForestRouthStarted = false;
+                    bool isForestRoadStarted = false;
 
                     MathNet.Spatial.Euclidean.Point2D[] rueckewegPoints = convertToSpatialPointArray(rueckewegeEntries.Points);
 
-                    //check if first point of forestroute is insode the contour. If so set isForestRouthStarted
+                    //check if first point of forestroute is insode the contour. If so set isForestRoadStarted
                     if (contour.EnclosesPoint(rueckewegPoints[0]))
                     {
-                        isForestRouthStarted = true;
+                        isForestRoadStarted = true;
                         tempForestRoadPoints.Add(rueckewegeEntries.Points[0]);
                     }
 
@@ -2065,13 +2065,13 @@ namespace Gasse20.Preprocessing
                     {
                         if (contour.EnclosesPoint(rueckewegPoints[rueckewegPointId]))
                         {
-                            if (isForestRouthStarted)
+                            if (isForestRoadStarted)
                             {
                                 tempForestRoadPoints.Add(rueckewegeEntries.Points[rueckewegPointId]);
                             }
                             else
                             {
-                                isForestRouthStarted = true;
+                                isForestRoadStarted = true;
                                 //if first point is outside the forestroute starts inside the contour. Therefore the outsidepoint is cut
                                 tempForestRoadPoints.Clear();
                                 //add first intersection between forest route and contour line
@@ -2105,9 +2105,9 @@ namespace Gasse20.Preprocessing
                         }
                         else
                         {
-                            if (isForestRouthStarted)
+                            if (isForestRoadStarted)
                             {
-                                isForestRouthStarted = false;
+                                isForestRoadStarted = false;
                                 //calculate pathintersection between the line of the way and the line segments of the contour
                                 bool pointPlaced = false;
                                 for (int contourPointId = 0; contourPointId < input.Area.Points.Length - 1; contourPointId++)
@@ -2214,14 +2214,14 @@ namespace Gasse20.Preprocessing
                 var tempForwarderWayPoints = new List<WayPoint>();
                 foreach (ForwarderWay abfuhrwegeEntries in input.ForwarderWays)
                 {
-                    bool isForestRouthStarted = false;
+                    bool isForwarderWayStarted = false;
 
                     MathNet.Spatial.Euclidean.Point2D[] abfuhrwegPoints = convertToSpatialPointArray(abfuhrwegeEntries.Points);
 
-                    //check if first point of forestroute is insode the contour. If so set isForestRouthStarted
+                    //check if first point of forestroute is insode the contour. If so set isForwarderWayStarted
                     if (contour.EnclosesPoint(abfuhrwegPoints[0]))
                     {
-                        isForestRouthStarted = true;
+                        isForwarderWayStarted = true;
                         tempForwarderWayPoints.Add(abfuhrwegeEntries.Points[0]);
                     }
 
@@ -2229,13 +2229,13 @@ namespace Gasse20.Preprocessing
                     {
                         if (contour.EnclosesPoint(abfuhrwegPoints[abfuhrwegPointId]))
                         {
-                            if (isForestRouthStarted)
+                            if (isForwarderWayStarted)
                             {
                                 tempForwarderWayPoints.Add(abfuhrwegeEntries.Points[abfuhrwegPointId]);
                             }
                             else
                             {
-                                isForestRouthStarted = true;
+                                isForwarderWayStarted = true;
                                 //if first point is outside the forestroute starts inside the contour. Therefore the outsidepoint is cut
                                 tempForwarderWayPoints.Clear();
                                 //add first intersection between forest route and contour line
@@ -2271,9 +2271,9 @@ namespace Gasse20.Preprocessing
                         }
                         else
                         {
-                            if (isForestRouthStarted)
+                            if (isForwarderWayStarted)
                             {
-                                isForestRouthStarted = false;
+                                isForwarderWayStarted = false;
                                 //calculate pathintersection between the line of the way and the line segments of the contour
                                 for (int contourPointId = 0; contourPointId < input.Area.Points.Length - 1; contourPointId++)
                                 {
@@ -2360,22 +2360,22 @@ namespace Gasse20.Preprocessing
 
             private static Polygon2D convertToSpatialPolygon(WayPoint[] points)
             {
-                Point2D[] ally = new MathNet.Spatial.Euclidean.Point2D[points.Length];
-                for (int ix = 0; ix < ally.Length; ix++)
+                Point2D[] spatialPoints = new MathNet.Spatial.Euclidean.Point2D[points.Length];
+                for (int ix = 0; ix < spatialPoints.Length; ix++)
                 {
-                    ally[ix] = new MathNet.Spatial.Euclidean.Point2D(points[ix].X, points[ix].Y);
+                    spatialPoints[ix] = new MathNet.Spatial.Euclidean.Point2D(points[ix].X, points[ix].Y);
                 }
-                return new MathNet.Spatial.Euclidean.Polygon2D(ally);
+                return new MathNet.Spatial.Euclidean.Polygon2D(spatialPoints);
             }
 
             private static Point2D[] convertToSpatialPointArray(WayPoint[] points)
             {
-                Point2D[] ally = new Point2D[points.Length];
-                for (int ix = 0; ix < ally.Length; ix++)
+                Point2D[] spatialPoints = new Point2D[points.Length];
+                for (int ix = 0; ix < spatialPoints.Length; ix++)
                 {
-                    ally[ix] = new Point2D(points[ix].X, points[ix].Y);
+                    spatialPoints[ix] = new Point2D(points[ix].X, points[ix].Y);
                 }
-                return ally;
+                return spatialPoints;
             }
 
             public static Point intersection_between2lines(Point a1, Point a2, Point b1, Point b2)

@@ -579,7 +579,7 @@ namespace DatenBeispieleAnzeigen.Windows
             RehashCalcData.ClipWays.Execute(newCalcData);
             RehashCalcData.WaysThroughObstacles.Execute(newCalcData);
             RehashCalcData.AddTransportDistancesToWaysAndRoads.Execute(newCalcData);
-            RehashCalcData.RehastContour.Execute(newCalcData);
+            RehashCalcData.RehashContour.Execute(newCalcData);
             return newCalcData;
         }
 
