@@ -1502,7 +1502,7 @@ namespace Gasse20.Preprocessing
                 for (int i = node.targetPointIndex; i < rückewegeNodes[node.targetWayIndex].Points.Length - 1; i++)
                 {
                     oldTransportDistance = rückewegeNodes[node.targetWayIndex].Points[i + 1].Transport_Distance;
-                    transportDistance = rückewegeNodes[node.targetWayIndex].Points[i].Transport_Distance + + rückewegeNodes[node.targetWayIndex].Points[i].distance(rückewegeNodes[node.targetWayIndex].Points[i + 1]);
+                    transportDistance = rückewegeNodes[node.targetWayIndex].Points[i].Transport_Distance + rückewegeNodes[node.targetWayIndex].Points[i].distance(rückewegeNodes[node.targetWayIndex].Points[i + 1]);
                     if (oldTransportDistance != null && !(transportDistance < oldTransportDistance))
                     {
                         break;
@@ -1719,7 +1719,6 @@ namespace Gasse20.Preprocessing
                             step_Down = determineTypeOfContourPoint(input, step_Down);
                             if (step_Down.Type == last.Type)
                             {
-                                step_Up = new WayPoint(step_Down);
                                 step_Up = new WayPoint(step_Down);
                             }
                             else
