@@ -320,12 +320,12 @@ namespace Gasse20.Calc
                                 //-- 9. falls 8. fehlschlägt, wird die aktuelle Verschiebung beendet
 
                                 Point2D local_start_alley = new Point2D(tmp.X, tmp.Y);
-                                Vector2D local_end_alley = Vector2D.FromPolar(1, Angle.FromDegrees(currentAngle));
+                                Vector2D alley_direction = Vector2D.FromPolar(1, Angle.FromDegrees(currentAngle));
 
                                 //Line to calculate cutpoits between alley and area
-                                Line2D camp_line = new Line2D(local_start_alley, local_start_alley + local_end_alley);
+                                Line2D alley_line = new Line2D(local_start_alley, local_start_alley + alley_direction);
 
-                                List<OwnPoint2D> area_intersections = intersection_check_Contour(Contour_Lines, camp_line);
+                                List<OwnPoint2D> area_intersections = intersection_check_Contour(Contour_Lines, alley_line);
 
                                 if (area_intersections.Count < 2)
                                 {
@@ -343,7 +343,7 @@ namespace Gasse20.Calc
                                 }
                                 //-- Ermittlung der Schnittpunktdaten aller Hindernisse, die die Rückegasse schneiden
 
-                                area_intersections.AddRange(Lines_intersection(abs_obstacle_lines, camp_line, Kind.ObstacleArea));
+                                area_intersections.AddRange(Lines_intersection(abs_obstacle_lines, alley_line, Kind.ObstacleArea));
 
                                 //-- z.B. Hangneigung in x/y-Richtung
                                 if (!(currentDirObstacles2 is null) && currentDirObstacles2.Obstacles.Length != 0)
@@ -355,26 +355,26 @@ namespace Gasse20.Calc
 
                                 //-- Ermittlung der Schnittpunktdaten aller Forstwege, die die Rückegasse schneiden
 
-                                area_intersections.AddRange(Lines_intersection(forest_road_lines, camp_line, Kind.ForestRoad));
+                                area_intersections.AddRange(Lines_intersection(forest_road_lines, alley_line, Kind.ForestRoad));
 
                                 //-- Ermittlung der Schnittpunktdaten aller Rückewege
-                                area_intersections.AddRange(Lines_intersection(forwarder_way_lines, camp_line, Kind.ForwarderWay));
+                                area_intersections.AddRange(Lines_intersection(forwarder_way_lines, alley_line, Kind.ForwarderWay));
 
                                 //-- Punkt nach Distanz zum Gassenstart sortieren
                                 area_intersections = sort_points_on_line(area_intersections);
                                 //-- Prüfung ob Gassen zulässig
 
 
-                                List<OwnLine2D> gegebenefalls = permissible_alleys(area_intersections, Contour_Poly, currentAngle, currentDirObstacles);
-                                if (gegebenefalls.Count > 0)
+                                List<OwnLine2D> permissibleAlleys = permissible_alleys(area_intersections, Contour_Poly, currentAngle, currentDirObstacles);
+                                if (permissibleAlleys.Count > 0)
                                 {
                                     if (j < 0)
                                     {
-                                        currentGrid.Add(gegebenefalls);
+                                        currentGrid.Add(permissibleAlleys);
                                     }
                                     else
                                     {
-                                        currentGrid.Insert(0, gegebenefalls);
+                                        currentGrid.Insert(0, permissibleAlleys);
                                     }
                                 }
                                 tmp.shiftPerCoordinates(j * VectorToNeighborAlley.X, j * VectorToNeighborAlley.Y);
@@ -1005,11 +1005,11 @@ namespace Gasse20.Calc
             for (int j = 0; j < area_intersections.Count - 1; j++)
             {
                 //area_lines[k], area_lines[k + 1]  ..  k+0 and k+1
-                OwnLine2D allyableLine = getPermissibleAlley(area_intersections[j], area_intersections[j + 1], current_angel, currentDirObstacles);
+                OwnLine2D permissibleAlley = getPermissibleAlley(area_intersections[j], area_intersections[j + 1], current_angel, currentDirObstacles);
 
-                if (allyableLine != null)
+                if (permissibleAlley != null)
                 {
-                    if (allyableLine.transportDistance != null)
+                    if (permissibleAlley.transportDistance != null)
                     {
                         if (pointBeforeVoidDistance != null)
                         {
@@ -1018,12 +1018,12 @@ namespace Gasse20.Calc
                             {
                                 if (saveOldAlley.transportDistance != null)
                                 {
-                                    allyableLine = saveOldAlley;
+                                    permissibleAlley = saveOldAlley;
                                 }
                             }
                             pointBeforeVoidDistance = null;
                         }
-                        alleys_per_line.Add(allyableLine);
+                        alleys_per_line.Add(permissibleAlley);
                     }
                     else
                     {
@@ -2409,17 +2409,17 @@ namespace Gasse20.Calc
             double erg = 0;
             for (int i = 0; i < polygon.Count - 1; i++)
             {
-                Point rechtWunkt = new Point
+                Point point_1_in_Dreieck = new Point
                 {
                     X = polygon[i].X - konturschwerpunkt.X,
                     Y = polygon[i].Y - konturschwerpunkt.Y
                 };
-                Point linWunkt = new Point
+                Point point_2_in_Dreieck = new Point
                 {
                     X = polygon[i + 1].X - konturschwerpunkt.X,
                     Y = polygon[i + 1].Y - konturschwerpunkt.Y
                 };
-                double d = rechtWunkt.X * linWunkt.Y - linWunkt.X * rechtWunkt.Y;
+                double d = point_1_in_Dreieck.X * point_2_in_Dreieck.Y - point_2_in_Dreieck.X * point_1_in_Dreieck.Y;
                 erg = erg + d;
             }
             erg = Math.Abs(erg) / 2;
@@ -2446,17 +2446,17 @@ namespace Gasse20.Calc
             double erg = 0;
             for (int i = 0; i < polygon.Count; i++)
             {
-                Point rechtWunkt = new Point
+                Point point_1_in_Dreieck = new Point
                 {
                     X = polygon[i].X - konturschwerpunkt.X,
                     Y = polygon[i].Y - konturschwerpunkt.Y
                 };
-                Point linWunkt = new Point
+                Point point_2_in_Dreieck = new Point
                 {
                     X = polygon[(i + 1) % polygon.Count].X - konturschwerpunkt.X,
                     Y = polygon[(i + 1) % polygon.Count].Y - konturschwerpunkt.Y
                 };
-                double d = rechtWunkt.X * linWunkt.Y - linWunkt.X * rechtWunkt.Y;
+                double d = point_1_in_Dreieck.X * point_2_in_Dreieck.Y - point_2_in_Dreieck.X * point_1_in_Dreieck.Y;
                 erg = erg + d;
             }
             erg = Math.Abs(erg) / 2;
@@ -2487,17 +2487,17 @@ namespace Gasse20.Calc
             double erg = 0;
             for (int i = 0; i < polygon.Count - 1; i++)
             {
-                Point rechtWunkt = new Point
+                Point point_1_in_Dreieck = new Point
                 {
                     X = polygon[i].Points[0].Point.X - konturschwerpunkt.X,
                     Y = polygon[i].Points[0].Point.Y - konturschwerpunkt.Y
                 };
-                Point linWunkt = new Point
+                Point point_2_in_Dreieck = new Point
                 {
                     X = polygon[i + 1].Points[0].Point.X - konturschwerpunkt.X,
                     Y = polygon[i + 1].Points[0].Point.Y - konturschwerpunkt.Y
                 };
-                double d = rechtWunkt.X * linWunkt.Y - linWunkt.X * rechtWunkt.Y;
+                double d = point_1_in_Dreieck.X * point_2_in_Dreieck.Y - point_2_in_Dreieck.X * point_1_in_Dreieck.Y;
                 erg = erg + d;
             }
             erg = Math.Abs(erg) / 2;

@@ -45,18 +45,18 @@ namespace Gasse20.Calc
 			var width = slope.GetUpperBound(0) + 1;
 			var height = slope.GetUpperBound(1) + 1;
 
-			for (int y = 1; y < width - 1; y++)
+			for (int x = 1; x < width - 1; x++)
 			{
-				for (int x = 1; x < height - 1; x++)
+				for (int y = 1; y < height - 1; y++)
 				{					
-					if (slope[y, x] > slopeThreshold)
+					if (slope[x, y] > slopeThreshold)
 					{
 						LinearRing obstacle = new LinearRing(new[]
 						{
-							new Coordinate(dtm.X + y - 1, dtm.Y - x - 1),
-							new Coordinate(dtm.X + y + 1, dtm.Y - x - 1),
-							new Coordinate(dtm.X + y + 1, dtm.Y - x + 1),
-							new Coordinate(dtm.X + y - 1, dtm.Y - x + 1),							
+							new Coordinate(dtm.X + x - 1, dtm.Y - y - 1),
+							new Coordinate(dtm.X + x + 1, dtm.Y - y - 1),
+							new Coordinate(dtm.X + x + 1, dtm.Y - y + 1),
+							new Coordinate(dtm.X + x - 1, dtm.Y - y + 1),							
 						});
 						obstacles.Add(obstacle);
 					}
@@ -82,18 +82,18 @@ namespace Gasse20.Calc
 				return edges;
 			}
 
-			for (int y = 1; y < width - 1; y++)
+			for (int x = 1; x < width - 1; x++)
 			{
-				for (int x = 1; x < height - 1; x++)
+				for (int y = 1; y < height - 1; y++)
 				{
-					if (slope[y, x] <= maxSlope)
+					if (slope[x, y] <= maxSlope)
 					{
-						edges[y, x] = false;
+						edges[x, y] = false;
 					}
-					else if (new List<float> { slope[y - 1, x + 1], slope[y, x + 1], slope[y + 1, x + 1], slope[y - 1, x], slope[y + 1, x], slope[y - 1, x - 1], slope[y, x - 1], slope[y + 1, x - 1] }
+					else if (new List<float> { slope[x - 1, y + 1], slope[x, y + 1], slope[x + 1, y + 1], slope[x - 1, y], slope[x + 1, y], slope[x - 1, y - 1], slope[x, y - 1], slope[x + 1, y - 1] }
 					.Exists(n => n <= maxSlope))
 					{
-						edges[y, x] = true;
+						edges[x, y] = true;
 					}
 				}
 			}
