@@ -485,7 +485,7 @@ namespace Gasse20.Calc
 
                     row.target_criteria.costs_developArea = (maxDevelopAreaNew - newRowDevelopArea) * costFactor_lost_DevelopArea_scaling_factor;
 
-                    row.target_criteria.costs_transportDistance = (row.target_criteria.transport_distance.mean - minTransportDistance) * (newRowDevelopArea / (double)10000) * costFactor_transportDistance_scaling_factor;
+                    row.target_criteria.costs_transportDistance = (row.target_criteria.transport_distance.mean - minTransportDistance) * (newRowDevelopArea / 10000) * costFactor_transportDistance_scaling_factor;
 
                     row.target_criteria.costs_lostOfProduction = (row.target_criteria.lost_of_production_area - minLostOfProductionArea) * costFactor_lostOfProduction_scaling_factor;
                     row.target_criteria.costs_sum = row.target_criteria.costs_developArea + row.target_criteria.costs_transportDistance + row.target_criteria.costs_lostOfProduction;
@@ -1371,8 +1371,8 @@ namespace Gasse20.Calc
                 {
                     points.Add(new Point
                     {
-                        X = (double)sourcePoly[i][k].X / scaleForPolyCalc,
-                        Y = (double)sourcePoly[i][k].Y / scaleForPolyCalc
+                        X = sourcePoly[i][k].X / scaleForPolyCalc,
+                        Y = sourcePoly[i][k].Y / scaleForPolyCalc
                     });
                 }
                 if (ClipperLib.Clipper.Orientation(sourcePoly[i]))
@@ -2138,7 +2138,7 @@ namespace Gasse20.Calc
                     }
                 }
             }
-            current_grid.target_criteria.crossing_intensity = crossAreaCount * scaleForPolyCalc / (double)lencounter;
+            current_grid.target_criteria.crossing_intensity = crossAreaCount * scaleForPolyCalc / lencounter;
 
             ////-- Bereich B: akkumulierte Werte von nicht-Erschließung
             current_grid.target_criteria.Development_area.curent = 0;
