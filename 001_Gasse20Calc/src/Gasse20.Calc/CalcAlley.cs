@@ -284,13 +284,13 @@ namespace Gasse20.Calc
                     double searchAngle = (currentAngle + 360) % 180; //180°-Symmetrie
 
                     OwnDirObstacleArea currentDirObstacles = Array.Find<OwnDirObstacleArea>(dir_obstacles, p => Math.Abs(p.Angle - searchAngle) < 0.001);
-                    SlopeObstacleAreasPerDirection currentDirObstacles2 = Array.Find<SlopeObstacleAreasPerDirection>(input.DirObstacleArea, p => Math.Abs(p.Angle - searchAngle) < 0.001);
+                    SlopeObstacleAreasPerDirection currentSlopeObstacles = Array.Find<SlopeObstacleAreasPerDirection>(input.DirObstacleArea, p => Math.Abs(p.Angle - searchAngle) < 0.001);
 
                     if ((currentDirObstacles != null) || input.DirObstacleArea.Length == 0)
                     {
                         double currentAlleydistance = input.SettingParameter.optimal_alley_distance;
 
-                        int count2 = (int)Math.Ceiling(input.SettingParameter.optimal_alley_distance / input.SettingParameter.shift_Increment); //Anzahl an benötigten Verschiebungen pro Winkel
+                        int shiftCount = (int)Math.Ceiling(input.SettingParameter.optimal_alley_distance / input.SettingParameter.shift_Increment); //Anzahl an benötigten Verschiebungen pro Winkel
                         Point VectorOrthogonalAlleyDirection = new Point(Math.Cos((currentAngle + 90.0) / 180.0 * Math.PI), Math.Sin((currentAngle + 90.0) / 180.0 * Math.PI));  //Einheitsvektor orthogonal zur Gassenrichtung
                         Point VectorToNeighborAlley = new Point(VectorOrthogonalAlleyDirection.X * currentAlleydistance, VectorOrthogonalAlleyDirection.Y * currentAlleydistance); //Rückegassenabstand als Schiebevektor des Linienstarts
 
@@ -299,7 +299,7 @@ namespace Gasse20.Calc
                             bgw.ReportProgress(5, getProceedState());
                         }
 
-                        Parallel.For(0, count2, currentShiftmentIndex =>
+                        Parallel.For(0, shiftCount, currentShiftmentIndex =>
                         {
                             List<List<OwnLine2D>> currentGrid = new List<List<OwnLine2D>>();
 
@@ -346,9 +346,9 @@ namespace Gasse20.Calc
                                 area_intersections.AddRange(Lines_intersection(abs_obstacle_lines, alley_line, Kind.ObstacleArea));
 
                                 //-- z.B. Hangneigung in x/y-Richtung
-                                if (!(currentDirObstacles2 is null) && currentDirObstacles2.Obstacles.Length != 0)
+                                if (!(currentSlopeObstacles is null) && currentSlopeObstacles.Obstacles.Length != 0)
                                 {
-                                    area_intersections.AddRange(intersection_check_DirObstacles(new Point(tmp.X, tmp.Y), currentDirObstacles2));
+                                    area_intersections.AddRange(intersection_check_DirObstacles(new Point(tmp.X, tmp.Y), currentSlopeObstacles));
                                 }
 
 
