@@ -31,19 +31,19 @@ namespace DatenBeispieleAnzeigen
 
 
             //Kriterien als Vergleichsgrößen definieren
-            double bestGassendichte = 8.988465674311579E+307;
-            double bestGassenlänge = 8.988465674311579E+307;
-            double bestRückeentfernung = 8.988465674311579E+307;
+            double bestGassendichte = double.MaxValue / 2;
+            double bestGassenlänge = double.MaxValue / 2;
+            double bestRückeentfernung = double.MaxValue / 2;
             double best = 0;
-            double bestBefahrungsintensität = 8.988465674311579E+307;
+            double bestBefahrungsintensität = double.MaxValue / 2;
 
-            double bestWindrichtung = 8.988465674311579E+307;
+            double bestWindrichtung = double.MaxValue / 2;
             double besteProdFl = 0;
 
-            double min_kosten = 8.988465674311579E+307;
+            double min_kosten = double.MaxValue / 2;
 
 
-            double minVerlProdFl = 8.988465674311579E+307;
+            double minVerlProdFl = double.MaxValue / 2;
             for (int i = 0; i < grids.Length; i++)
             {
                 for (int z = 0; z < grids[i].Length; z++)

@@ -9,16 +9,16 @@ namespace DatenBeispieleAnzeigen
         public double scale_factor; //Für die Darstellung
         public double max_y;//maximaler y Wert in allen vorkommenden Polygonen
         double max_x;//maximaler x Wert in allen Polygonen
-        public double min_x = 8.988465674311579E+307; //minimaler x Wert in allen Polygonen
-        public double min_y = 8.988465674311579E+307;//minimaler y Wert in allen Polygonen
+        public double min_x = double.MaxValue / 2; //minimaler x Wert in allen Polygonen
+        public double min_y = double.MaxValue / 2;//minimaler y Wert in allen Polygonen
         public ScaleForDisplaying(CalcData input, double canvasWidth, double canvasHeight, double frameWidth)
         {
             //Variablen müssen neu initialisiert werden, sonst ist min_x nach der Ausgabe des ersten Grids immer 0
 
-            min_x = 8.988465674311579E+307;
-            min_y = 8.988465674311579E+307;
-            max_y = -8.988465674311579E+307;
-            max_x = -8.988465674311579E+307;
+            min_x = double.MaxValue / 2;
+            min_y = double.MaxValue / 2;
+            max_y = -double.MaxValue / 2;
+            max_x = -double.MaxValue / 2;
             shiftX = 0;
             shiftY = 0;
 
