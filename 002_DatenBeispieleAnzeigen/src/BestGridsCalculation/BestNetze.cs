@@ -26,8 +26,8 @@ namespace DatenBeispieleAnzeigen
             int[] indexBeste = new int[2];
             int[] indexBesteBefahrungsintensität = new int[2];
             int[] indexBesteWindrichtung = new int[2];
-            int[] besteGitterDieprod = new int[2];
-            int[] kosten = new int[2];
+            int[] indexBesteVerlustProdFl = new int[2];
+            int[] indexBesteKosten = new int[2];
 
 
             //Kriterien als Vergleichsgrößen definieren
@@ -126,25 +126,25 @@ namespace DatenBeispieleAnzeigen
                                         if (grids[i][z].target_criteria.lost_of_production_area < minVerlProdFl)
                                         {
                                             minVerlProdFl = grids[i][z].target_criteria.lost_of_production_area;
-                                            besteGitterDieprod[0] = i;
-                                            besteGitterDieprod[1] = z;
+                                            indexBesteVerlustProdFl[0] = i;
+                                            indexBesteVerlustProdFl[1] = z;
                                         }
                                         
 
                                         // bestes Netz mit geringster Windrichtungsabweichung finden
-                                        var devairction = Math.Abs(grids[i][z].target_criteria.deviationOrthogonalWindDirection);
-                                         if (devairction < bestWindrichtung)
+                                        var deviation = Math.Abs(grids[i][z].target_criteria.deviationOrthogonalWindDirection);
+                                         if (deviation < bestWindrichtung)
                                          {
-                                             bestWindrichtung = devairction;
+                                             bestWindrichtung = deviation;
                                              besteProdFl = grids[i][z].target_criteria.Development_area.curent;
                                              indexBesteWindrichtung[0] = i;
                                              indexBesteWindrichtung[1] = z;
                                          }
-                                         else if(devairction== bestWindrichtung)
+                                         else if(deviation== bestWindrichtung)
                                          {
                                              if(grids[i][z].target_criteria.Development_area.curent> besteProdFl)
                                              {
-                                                 bestWindrichtung = devairction;
+                                                 bestWindrichtung = deviation;
                                                  besteProdFl = grids[i][z].target_criteria.Development_area.curent;
                                                  indexBesteWindrichtung[0] = i;
                                                  indexBesteWindrichtung[1] = z;
@@ -158,8 +158,8 @@ namespace DatenBeispieleAnzeigen
                                         if (grids[i][z].target_criteria.costs_sum < min_kosten)
                                         {
                                             min_kosten = grids[i][z].target_criteria.costs_sum;
-                                            kosten[0] = i;
-                                            kosten[1] = z;
+                                            indexBesteKosten[0] = i;
+                                            indexBesteKosten[1] = z;
                                         }
                                         
                     
@@ -168,12 +168,12 @@ namespace DatenBeispieleAnzeigen
 
             besteNetzErschliessung = new BestGrid("max. Erschließung",indexBeste[0], indexBeste[1], grids[indexBeste[0]][indexBeste[1]]);
             besteNetzRueckeentfernung = new BestGrid("min. Rückeentfernung", indexBesteRückeentfernung[0], indexBesteRückeentfernung[1], grids[indexBesteRückeentfernung[0]][indexBesteRückeentfernung[1]]);
-            besteNetzVerlustProdFl = new BestGrid("min. Verlust an Prod.-fläche",besteGitterDieprod[0], besteGitterDieprod[1], grids[besteGitterDieprod[0]][besteGitterDieprod[1]]);
+            besteNetzVerlustProdFl = new BestGrid("min. Verlust an Prod.-fläche",indexBesteVerlustProdFl[0], indexBesteVerlustProdFl[1], grids[indexBesteVerlustProdFl[0]][indexBesteVerlustProdFl[1]]);
             besteNetzBefahrungsinten = new BestGrid("min. Befahrungsintens.", indexBesteBefahrungsintensität[0], indexBesteBefahrungsintensität[1], grids[indexBesteBefahrungsintensität[0]][indexBesteBefahrungsintensität[1]]);
             besteNetzWindrichtung = new BestGrid("Abw. von opt. Gassenrichtung.", indexBesteWindrichtung[0], indexBesteWindrichtung[1], grids[indexBesteWindrichtung[0]][indexBesteWindrichtung[1]]);
             besteNetzGassendichte = new BestGrid("min. Gassendichte",indexBesteGassendichte[0], indexBesteGassendichte[1], grids[indexBesteGassendichte[0]][indexBesteGassendichte[1]]);
             besteNetzGassenlänge = new BestGrid("min. Gassenlänge.",indexBesteGassenlänge[0], indexBesteGassenlänge[1], grids[indexBesteGassenlänge[0]][indexBesteGassenlänge[1]]);
-            besteNetzGesamtKosten = new BestGrid("min. Kosten",kosten[0], kosten[1], grids[kosten[0]][kosten[1]]);
+            besteNetzGesamtKosten = new BestGrid("min. Kosten",indexBesteKosten[0], indexBesteKosten[1], grids[indexBesteKosten[0]][indexBesteKosten[1]]);
 
         }
 

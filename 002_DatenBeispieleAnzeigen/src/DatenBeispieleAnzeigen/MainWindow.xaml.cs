@@ -653,8 +653,8 @@ namespace DatenBeispieleAnzeigen
                 return;
             }
 
-            CheckFaultyCalcData faltyCheck = new CheckFaultyCalcData(input);
-            if (faltyCheck.isCalcDataCorrect())
+            CheckFaultyCalcData faultyCheck = new CheckFaultyCalcData(input);
+            if (faultyCheck.isCalcDataCorrect())
             {
                 RehashCalcData.ClipWays.Execute(input);
                 RehashCalcData.WaysThroughObstacles.Execute(input);
@@ -685,7 +685,7 @@ namespace DatenBeispieleAnzeigen
             }
             else
             {
-                label_Information.Content = faltyCheck.getDetails();
+                label_Information.Content = faultyCheck.getDetails();
                 button_Daten_aufbereiten.Content = "Beenden";
                 phase = 4;
             }

@@ -1371,7 +1371,7 @@ namespace DatenBeispieleAnzeigen
             tableDataManager.addNewGrid(false, "", grids[IndexWinkel][IndexVerschiebung], IndexWinkel, IndexVerschiebung);
         }
 
-        private void deleteGritFromList(VMGassennetzAnzeigen.ItemForTable item)
+        private void deleteGridFromList(VMGassennetzAnzeigen.ItemForTable item)
         {
             tableDataManager.deleteGrid(item);
 
@@ -1417,7 +1417,7 @@ namespace DatenBeispieleAnzeigen
                 }
                 else if (original is Button)
                 {
-                    deleteGritFromList(HeaderOrItem);
+                    deleteGridFromList(HeaderOrItem);
                     return;
                 }
             }

@@ -502,7 +502,7 @@ namespace DatenBeispieleAnzeigen.Windows
                     }
                 }
 
-                SlopeObstacleArea[] olie = new SlopeObstacleArea[obstacleExpanded.Count];
+                SlopeObstacleArea[] closedObstacles = new SlopeObstacleArea[obstacleExpanded.Count];
                 for (int i = 0; i < obstacleExpanded.Count; i++)
                 {
                     //Suche alle entsprechenden Löcher
@@ -524,9 +524,9 @@ namespace DatenBeispieleAnzeigen.Windows
                         contour[j] = new WayPoint((double)obstacleExpanded[i][j].X / scaleFactor, (double)obstacleExpanded[i][j].Y / scaleFactor, Kind.Contour);
                     }
                     contour[contour.Length - 1] = contour[0];
-                    olie[i] = new SlopeObstacleArea(new Way(contour), holesToContour.ToArray());
+                    closedObstacles[i] = new SlopeObstacleArea(new Way(contour), holesToContour.ToArray());
                 }
-                inOneDirection.Obstacles = olie;
+                inOneDirection.Obstacles = closedObstacles;
             }
         }
 
