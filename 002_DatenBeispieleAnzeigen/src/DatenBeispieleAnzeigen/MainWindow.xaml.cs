@@ -348,7 +348,6 @@ namespace DatenBeispieleAnzeigen
             for (int j = 0; j < input.ForestRoads.Length; j++)
             {
                 Polyline pol = new Polyline();
-                pol = new Polyline();
                 pol.Points = new PointCollection();
                 pol.HorizontalAlignment = HorizontalAlignment.Left;
                 pol.VerticalAlignment = VerticalAlignment.Center;

@@ -693,8 +693,6 @@ namespace DatenBeispieleAnzeigen
             {
 
                 Polyline y = new Polyline();
-                //Create and optionally name the shape.
-                y = new Polyline();
                 //Create a collection of points to define the polygon.
                 y.Points = new PointCollection();
                 //Create some (x,y)-points.
@@ -1294,13 +1292,13 @@ namespace DatenBeispieleAnzeigen
         private void preparingTextBlockDetailsOfArea()
         {
             textBlockDetailsPlanungsflaeche.Text =
-                "Gesamtfläche:\t\t" + ((double)(resultData.getAreaSizes.getTotalAreaSize) / 10000).ToString("0.###") + " ha";
+                "Gesamtfläche:\t\t" + (resultData.getAreaSizes.getTotalAreaSize / 10000).ToString("0.###") + " ha";
             textBlockDetailsPlanungsflaeche.Text +=
-                "\nHolzboden:\t\t" + ((double)(resultData.getAreaSizes.getPotentialDevelopAreaSize) / 10000).ToString("0.###") +
-                 " ha (" + (((double)(resultData.getAreaSizes.getPotentialDevelopAreaSize) / resultData.getAreaSizes.getTotalAreaSize) * 100).ToString("0.##") + " % der Gesamtfläche)";
+                "\nHolzboden:\t\t" + (resultData.getAreaSizes.getPotentialDevelopAreaSize / 10000).ToString("0.###") +
+                 " ha (" + ((resultData.getAreaSizes.getPotentialDevelopAreaSize / resultData.getAreaSizes.getTotalAreaSize) * 100).ToString("0.##") + " % der Gesamtfläche)";
             textBlockDetailsPlanungsflaeche.Text +=
-                "\nAbfuhr- und Rückewege:\t" + ((double)(resultData.getAreaSizes.getForwarderwayAndForestRoadAreaSize) / 10000).ToString("0.###") +
-                 " ha (" + (((double)(resultData.getAreaSizes.getForwarderwayAndForestRoadAreaSize) / resultData.getAreaSizes.getTotalAreaSize) * 100).ToString("0.##") + " % der Gesamtfläche)";
+                "\nAbfuhr- und Rückewege:\t" + (resultData.getAreaSizes.getForwarderwayAndForestRoadAreaSize / 10000).ToString("0.###") +
+                 " ha (" + ((resultData.getAreaSizes.getForwarderwayAndForestRoadAreaSize / resultData.getAreaSizes.getTotalAreaSize) * 100).ToString("0.##") + " % der Gesamtfläche)";
             textBlockDetailsPlanungsflaeche.Text +=
                 "\ngeplanter Gassenabstand:\t" + input.SettingParameter.optimal_alley_distance.ToString("0.###") + " m";
         }

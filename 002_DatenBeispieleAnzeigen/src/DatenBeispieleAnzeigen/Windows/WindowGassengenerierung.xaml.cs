@@ -125,11 +125,8 @@ namespace DatenBeispieleAnzeigen.Windows
             InputJustContour = input.Item1;
             InputWithSurroundings = input.Item2;
 
-            var stopwatch = new Stopwatch();
             CalcAlley = new CalcAlley(InputJustContour, (BackgroundWorker)sender);
-            stopwatch.Start();
             CalcAlley.generateAlleyGrids();
-            stopwatch.Stop();
             e.Result = CalcAlley.getResult();
         }
 

@@ -168,9 +168,7 @@ namespace DatenBeispieleAnzeigen.Windows
             }
 
             //PREPROCESSING
-            //Step 2a
             CalcData inputWithSurroundings = PreprocessingCalcDataStep1(_rawCalcData);
-            //Step 2b
             CalcData inputJustContour = PreprocessingCalcDataStep2(inputWithSurroundings);
             inputJustContour.DirObstacleArea = AllSlopeObstaclesPerDirection;
             //PRECHECK
@@ -395,7 +393,6 @@ namespace DatenBeispieleAnzeigen.Windows
                     //Quick Check: only obstacles whose expansion overlaps the bounding box of the contour
                     List<List<IntPoint>> intersectedParts = new List<List<IntPoint>>();
                     List<IntPoint> obstacle = convertPolyToIntPointList(obstaclesInOneDirection.PolygonContour.Points, scaleFactor);
-                    intersectedParts = new List<List<IntPoint>>();
 
                     clipperInstance.AddPath(areaContour, PolyType.ptSubject, true);
                     clipperInstance.AddPath(obstacle, PolyType.ptClip, true);
@@ -541,7 +538,7 @@ namespace DatenBeispieleAnzeigen.Windows
                 path.Add(new IntPoint((long)(scaleFactor * oriPoints[i].X), (long)(scaleFactor * oriPoints[i].Y)));
             }
             clipperInstance.AddPath(path, JoinType.jtMiter, EndType.etClosedPolygon);
-            clipperInstance.Execute(ref expanded, (double)growfactor);
+            clipperInstance.Execute(ref expanded, growfactor);
 
             return expanded;
         }
@@ -565,7 +562,7 @@ namespace DatenBeispieleAnzeigen.Windows
 
             for (int i = 0; i < path.Count; i++)
             {
-                newWay.Points[i] = new WayPoint((double)path[i].X / scaleFactor, (double)path[i].Y / scaleFactor, wayType);
+                newWay.Points[i] = new WayPoint(path[i].X / scaleFactor, path[i].Y / scaleFactor, wayType);
             }
             newWay.Points[newWay.Points.Length - 1] = newWay.Points[0];
 
