@@ -364,7 +364,7 @@ namespace DatenBeispieleAnzeigen
                 canvas.Children.Add(pol);
             }
 
-            if (checkBox_Rückewege_anzeigen_Copy.IsChecked.Value)
+            if (checkBox_Rückewege_Indizes.IsChecked.Value)
             {
                 for (int j = 0; j < input.ForestRoads.Length; j++)
                 {
@@ -426,7 +426,7 @@ namespace DatenBeispieleAnzeigen
                 }
                 canvas.Children.Add(pol);
             }
-            if (checkBox_Abfuhrwege_anzeigen_Copy.IsChecked.Value)
+            if (checkBox_Abfuhrwege_Indizes.IsChecked.Value)
             {
                 for (int j = 0; j < input.ForwarderWays.Length; j++)
                 {
@@ -585,34 +585,34 @@ namespace DatenBeispieleAnzeigen
             {
                 if (this.checkBox_Abfuhrwege_anzeigen.IsChecked.Value)
                 {
-                    if (checkBox_Abfuhrwege_anzeigen_Copy.Visibility == Visibility.Hidden)
+                    if (checkBox_Abfuhrwege_Indizes.Visibility == Visibility.Hidden)
                     {
-                        checkBox_Abfuhrwege_anzeigen_Copy.Visibility = Visibility.Visible;
+                        checkBox_Abfuhrwege_Indizes.Visibility = Visibility.Visible;
                     }
                 }
                 else
                 {
-                    if (checkBox_Abfuhrwege_anzeigen_Copy.Visibility == Visibility.Visible)
+                    if (checkBox_Abfuhrwege_Indizes.Visibility == Visibility.Visible)
                     {
-                        checkBox_Abfuhrwege_anzeigen_Copy.IsChecked = false;
-                        checkBox_Abfuhrwege_anzeigen_Copy.Visibility = Visibility.Hidden;
+                        checkBox_Abfuhrwege_Indizes.IsChecked = false;
+                        checkBox_Abfuhrwege_Indizes.Visibility = Visibility.Hidden;
                     }
 
                 }
 
                 if (this.checkBox_Rückewege_anzeigen.IsChecked.Value)
                 {
-                    if (checkBox_Rückewege_anzeigen_Copy.Visibility == Visibility.Hidden)
+                    if (checkBox_Rückewege_Indizes.Visibility == Visibility.Hidden)
                     {
-                        checkBox_Rückewege_anzeigen_Copy.Visibility = Visibility.Visible;
+                        checkBox_Rückewege_Indizes.Visibility = Visibility.Visible;
                     }
                 }
                 else
                 {
-                    if (checkBox_Rückewege_anzeigen_Copy.Visibility == Visibility.Visible)
+                    if (checkBox_Rückewege_Indizes.Visibility == Visibility.Visible)
                     {
-                        checkBox_Rückewege_anzeigen_Copy.IsChecked = false;
-                        checkBox_Rückewege_anzeigen_Copy.Visibility = Visibility.Hidden;
+                        checkBox_Rückewege_Indizes.IsChecked = false;
+                        checkBox_Rückewege_Indizes.Visibility = Visibility.Hidden;
                     }
 
                 }
